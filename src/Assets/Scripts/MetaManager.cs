@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MetaList : ScriptableObject
+{
+	public Meta[] allMetas;
+	public int localizationID;
+}

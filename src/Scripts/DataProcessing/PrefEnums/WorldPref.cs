@@ -1,0 +1,6 @@
+using UnityEngine;
+
+//PrefParent for worlds
+public class WorldPref : Pref
+{
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using MelvovexExtensions;
+
+class StrandedAnimExpression : CatExpression {
+	
+	//-- Initialize variables --------------------------------------------------
+    public override void Setup(Cat _cat) {
+
+        blink = 0;
+        closed = true;
+        closedEyesReplacement = CatExpressionsCentral.instance.shyEyes;
+        mouthReplacement = CatExpressionsCentral.instance.seriousMouth;
+    }
+
+}
