@@ -291,7 +291,7 @@ public class DailySystem : ScriptableObject
 		}
 		if(QuestsBoard.instance != null)
 		{
-			QuestsBoard.instance.SetChestActiveTimer();
+			QuestsBoard.instance.SetChestActiveTimer(!isFinalRewardReceived.content);
 		}
 		ReloadCurrentQuests();
 	}

@@ -371,7 +371,7 @@ public class GameControl : MonoBehaviour
             if (UIController.instance != null && UIController.uiState == UIState.Menu) {
                 bool upgrading = IsUpgrading();
 
-                UIController.instance.UpgradeActive(upgrading);
+                UIController.instance.UpgradeActive(upgrading, false);
             }
 
             fishing.ShowMain();

@@ -636,7 +636,7 @@ public class UIController : Interface
                 () =>
                 {
                     MelvovexAudio.WEvent("popup");
-                    PopupPool.Instance.ReusePopup<FishingPopup>().Money(qty);
+                    PopupPool.Instance.ReusePopup<FishingPopup>().Money(qty,false);
                 });
             }
             else
@@ -645,7 +645,7 @@ public class UIController : Interface
                 MelvovexAudio.WEvent("popup");
                 FishingPopup popup = PopupPool.Instance.ReusePopup<FishingPopup>();
                 popup.ForceOrder(StoreBoard.instance.canvas.sortingOrder + 3);
-                popup.Money(qty);
+                popup.Money(qty,false);
             }
         }
         else
@@ -656,7 +656,7 @@ public class UIController : Interface
                 () =>
                 {
                     MelvovexAudio.WEvent("popup");
-                    PopupPool.Instance.ReusePopup<FishingPopup>().HardMoney(qty);
+                    PopupPool.Instance.ReusePopup<FishingPopup>().HardMoney(qty,false);
                 });
             }
             else
@@ -665,7 +665,7 @@ public class UIController : Interface
                 MelvovexAudio.WEvent("popup");
                 FishingPopup popup = PopupPool.Instance.ReusePopup<FishingPopup>();
                 popup.ForceOrder(StoreBoard.instance.canvas.sortingOrder + 3);
-                popup.HardMoney(qty);
+                popup.HardMoney(qty,false);
             }
         }
     }

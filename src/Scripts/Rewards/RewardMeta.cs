@@ -69,12 +69,12 @@ public class RewardMeta : ScriptableObject
             case RewardType.Coins:
                 finalq += r_coinperlevel.content * (Mathf.Min(GeneralStats.GetCurrentLevel().index + 1, 39) / 10);
                 GeneralStats.AddCoins(finalq);
-                menu.Money(finalq);
+                menu.Money(finalq,false);
                 break;
             case RewardType.Shell:
                 finalq += r_hardperlevel.content * (Mathf.Min(GeneralStats.GetCurrentLevel().index + 1, 39) / 10);
                 GeneralStats.AddHard(finalq);
-                menu.HardMoney(finalq);
+                menu.HardMoney(finalq,false);
                 break;
         }
     }

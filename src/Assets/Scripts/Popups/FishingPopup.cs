@@ -137,7 +137,7 @@ public class FishingPopup : Popup
             niceButton.SetActive(true);
         if (getMoreButton.activeSelf)
             getMoreButton.SetActive(false);
-        coinsScoreboard.StartAnim(CoinsController.Type.Soft, money.gameObject.transform.position, qty);
+        coinsScoreboard.StartAnim(1, money.gameObject.transform.position, qty);
     }
 
     public void HardMoney(int qty, bool fished)
@@ -159,7 +159,7 @@ public class FishingPopup : Popup
             niceButton.SetActive(true);
         if (getMoreButton.activeSelf)
             getMoreButton.SetActive(false);
-        coinsScoreboard.StartAnim(CoinsController.Type.Hard, hardMoney.gameObject.transform.position, qty);
+        coinsScoreboard.StartAnim(0, hardMoney.gameObject.transform.position, qty);
     }
 
     public void Wood(int _qty, int popedBy)
@@ -188,7 +188,7 @@ public class FishingPopup : Popup
                 {
                     if (!getMoreButton.activeSelf)
                     {
-                        videoLocation = popedBy == 0 ? StaticAnalytics.VideoLocation.WoodPopup_Map : StaticAnalytics.VideoLocation.WoodPopup_MapEntry;
+                        videoLocation = popedBy == 0 ? StaticAnalytics.VideoLocation.WoodFish : StaticAnalytics.VideoLocation.WoodNPC;
                         getMoreButton.SetActive(true);
                     }
                 }
@@ -236,7 +236,7 @@ public class FishingPopup : Popup
                 break;
         }
         getMoreButtonText.text = Localization.GetText("fished_popup", 7).Replace("{0}", "" + (_qty * 2));
-        coinsScoreboard.StartAnim(CoinsController.Type.Wood, wood.gameObject.transform.position, qty);
+        coinsScoreboard.StartAnim(2, wood.gameObject.transform.position, qty);
     }
 
     public void Cat(CatMeta _cat)

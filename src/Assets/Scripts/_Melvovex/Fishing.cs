@@ -231,7 +231,7 @@ public class Fishing : Interface {
             int qty = 25;
             GeneralStats.AddWood(qty);
             UIController.instance.queue.Insert(0, () => {
-                PopupPool.Instance.ReusePopup<FishingPopup>().Wood(qty);
+                PopupPool.Instance.ReusePopup<FishingPopup>().Wood(qty,0);
             });
             Tutorial.instance.WoodMatsFished();
         }
@@ -281,7 +281,7 @@ public class Fishing : Interface {
             GeneralStats.AddWood(amt);
             OnFished(QuestType.FishWood, amt);
             UIController.instance.queue.Insert(0, () => {
-                PopupPool.Instance.ReusePopup<FishingPopup>().Wood(amt);
+                PopupPool.Instance.ReusePopup<FishingPopup>().Wood(amt,0);
             });
             UIController.doInterstitial = true;
             UIController.interstitialLocation = "lc6";

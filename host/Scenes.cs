@@ -1,0 +1,223 @@
+// The start: what the Unity editor's scenes, prefabs and assets give the game, built from the game's own
+// components with blank placeholders, and the game data read from src/Data.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public static class Scenes
+{
+    static readonly Assembly game = typeof(Director).Assembly;
+
+    // The objects of scene "main", in the order their Start runs (Director first, UIController before BackStackAndroid).
+    static readonly Type[] mainScene = {
+        typeof(Director), typeof(Options), typeof(GameControl), typeof(Fishing), typeof(UIController), typeof(BackStackAndroid),
+        typeof(BottleSlots), typeof(Tutorial), typeof(CoinPool), typeof(CoinsController), typeof(PopupPool), typeof(Veil),
+        typeof(QuestNotification), typeof(CatExpressionsCentral), typeof(BoyaFX), typeof(FishAnimsFX), typeof(HeightmapProcessorFX),
+    };
+
+    // Prefab fields: the component the code fetches from what it instantiates.
+    static readonly Dictionary<string, Type> prefabFields = new Dictionary<string, Type> {
+        { "mainMenu", typeof(MenuController) }, { "editMenu", typeof(EditorController) }, { "upgradeMenu", typeof(UpgradeController) },
+        { "mapMenu", typeof(MapController) }, { "questMenu", typeof(QuestsBoard) }, { "storeMenu", typeof(StoreBoard) },
+        { "storeGO", typeof(StoreBoard) }, { "closetMenu", typeof(ClosetPager) }, { "relicMenu", typeof(RelicsPager1) },
+        { "gachaMenu", typeof(GachaController) }, { "optionsMenu", typeof(OptionsBoard) }, { "giftsMenu", typeof(Code) },
+        { "creditsCanvas", typeof(CreditsBoard) }, { "maniquiPrefab", typeof(Cat) }, { "anim", typeof(IntroAnim) },
+    };
+
+    // Arrays the code indexes at fixed positions: their length; other arrays get DefaultLength placeholders.
+    static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int> {
+        { "BoatMeta.icons", 4 },
+    };
+    const int DefaultLength = 4;
+
+    // Resources folders holding prefabs, and the component each holds.
+    static readonly Dictionary<string, Type> resourceFolders = new Dictionary<string, Type> {
+        { "Zones", typeof(Zone) }, { "Boats", typeof(Boat) }, { "Cats", typeof(Cat) }, { "Skins", typeof(Skin) },
+    };
+
+    public static string DataDir = Path.Combine(AppContext.BaseDirectory, "Data");
+    static Dictionary<string, ScriptableObject> assets;
+    static Dictionary<string, JsonElement> sceneValues;
+    static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+    static readonly Dictionary<Type, Component> sceneObjects = new Dictionary<Type, Component>();
+
+    /// <summary>Registers the scenes and prefabs, and loads scene "init" (which loads "main").</summary>
+    public static void Start()
+    {
+        prefabs.Clear();
+        sceneObjects.Clear();
+        LoadAssets();
+        Resources.prefabs = Prefab;
+        SceneManager.builders["init"] = BuildInit;
+        SceneManager.builders["main"] = BuildMain;
+        SceneManager.LoadScene("init");
+    }
+
+    static void BuildInit()
+    {
+        var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+        camera.transform.position = new Vector3(0, 0, -10);
+        var go = new GameObject("InitEntry");
+        var entry = go.AddComponent<InitEntry>();
+        Fill(entry, go, 0, false);
+    }
+
+    static void BuildMain()
+    {
+        var events = new GameObject("EventSystem", typeof(EventSystem));
+        events.SetActive(false);
+        foreach (var type in mainScene) sceneObjects[type] = new GameObject(type.Name).AddComponent(type);
+        ((Director)sceneObjects[typeof(Director)]).eventSystem = events;
+        foreach (var c in sceneObjects.Values.ToArray()) Fill(c, c.gameObject, 0, false);
+    }
+
+    static GameObject Prefab(string path)
+    {
+        GameObject prefab;
+        if (prefabs.TryGetValue(path, out prefab)) return prefab;
+        var parts = path.Split('/');
+        Type type;
+        if (!resourceFolders.TryGetValue(parts[0], out type)) type = game.GetType(parts[parts.Length - 1]);
+        prefabs[path] = prefab = MakePrefab(type, parts[parts.Length - 1]);
+        return prefab;
+    }
+
+    static GameObject MakePrefab(Type type, string name)
+    {
+        var go = new GameObject(name);
+        EngineLoop.MakePrefab(go);
+        var c = go.AddComponent(type);
+        Fill(c, go, 0, true);
+        return go;
+    }
+
+    // Every serialized field still null gets a blank placeholder of its type.
+    static void Fill(Component c, GameObject owner, int depth, bool inPrefab)
+    {
+        for (var t = c.GetType(); t != null && t.Assembly == game; t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                JsonElement json;
+                if (sceneValues.TryGetValue(t.Name + "." + f.Name, out json)) { f.SetValue(c, FromJson(json, f.FieldType)); continue; }
+                if (f.GetValue(c) != null) continue;
+                object value = f.FieldType.IsArray
+                    ? Array(f.FieldType.GetElementType(), t.Name + "." + f.Name, owner, depth, inPrefab)
+                    : Placeholder(f.FieldType, f.Name, owner, depth, inPrefab);
+                if (value != null) f.SetValue(c, value);
+            }
+    }
+
+    static Array Array(Type element, string key, GameObject owner, int depth, bool inPrefab)
+    {
+        int length;
+        if (!arrayLengths.TryGetValue(key, out length)) length = DefaultLength;
+        if (typeof(ScriptableObject).IsAssignableFrom(element)) length = 0;
+        var array = System.Array.CreateInstance(element, length);
+        for (int i = 0; i < length; i++) array.SetValue(Placeholder(element, key + i, owner, depth, inPrefab), i);
+        return array;
+    }
+
+    static object Placeholder(Type type, string name, GameObject owner, int depth, bool inPrefab)
+    {
+        if (type == typeof(GameObject))
+        {
+            Type prefabType;
+            if (prefabFields.TryGetValue(name, out prefabType)) return Prefab("Prefabs/" + name + "/" + prefabType.Name);
+            return Child(name, owner).gameObject;
+        }
+        if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(name, owner, type == typeof(RectTransform)).transform;
+        if (typeof(Component).IsAssignableFrom(type))
+        {
+            if (type.IsAbstract || depth > 3) return null;
+            Component found;
+            if (!inPrefab && sceneObjects.TryGetValue(type, out found)) return found;
+            var child = Child(name, owner, typeof(UnityEngine.UI.Graphic).IsAssignableFrom(type));
+            var c = child.AddComponent(type);
+            if (type.Assembly == game) Fill(c, child, depth + 1, inPrefab);
+            return c;
+        }
+        if (type == typeof(Sprite) || type == typeof(Material) || type == typeof(Font) || type == typeof(Mesh) || type == typeof(Texture))
+            return Activator.CreateInstance(type);
+        if (type == typeof(AnimationCurve)) return new AnimationCurve(new Keyframe(0, 0, 1, 1), new Keyframe(1, 1, 1, 1));
+        if (type == typeof(string)) return "";
+        if (type.IsClass && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type) && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null)
+            return Activator.CreateInstance(type);
+        return null;
+    }
+
+    static GameObject Child(string name, GameObject owner, bool rect = false)
+    {
+        var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        go.transform.SetParent(owner.transform, false);
+        return go;
+    }
+
+    // src/Data: every asset by name, then their fields; scene.json holds the values the scene gives to components.
+    static void LoadAssets()
+    {
+        assets = new Dictionary<string, ScriptableObject>();
+        var docs = new List<KeyValuePair<ScriptableObject, JsonElement>>();
+        sceneValues = new Dictionary<string, JsonElement>();
+        foreach (var file in Directory.GetFiles(DataDir, "*.json").OrderBy(f => f))
+        {
+            var root = JsonDocument.Parse(File.ReadAllText(file)).RootElement;
+            foreach (var p in root.EnumerateObject())
+            {
+                if (Path.GetFileName(file) == "scene.json") { sceneValues[p.Name] = p.Value; continue; }
+                var so = ScriptableObject.CreateInstance(game.GetType(p.Value.GetProperty("$type").GetString(), true));
+                so.name = p.Name;
+                assets[p.Name] = so;
+                docs.Add(new KeyValuePair<ScriptableObject, JsonElement>(so, p.Value));
+            }
+        }
+        foreach (var d in docs) SetFields(d.Key, d.Value);
+    }
+
+    static void SetFields(object target, JsonElement json)
+    {
+        foreach (var p in json.EnumerateObject())
+        {
+            if (p.Name == "$type") continue;
+            var f = target.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            f.SetValue(target, FromJson(p.Value, f.FieldType));
+        }
+        foreach (var f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+            if (f.FieldType.IsArray && f.GetValue(target) == null && !f.IsNotSerialized)
+            {
+                int length;
+                if (!arrayLengths.TryGetValue(target.GetType().Name + "." + f.Name, out length)) length = 0;
+                var array = System.Array.CreateInstance(f.FieldType.GetElementType(), length);
+                for (int i = 0; i < length; i++) array.SetValue(Placeholder(f.FieldType.GetElementType(), f.Name, null, 0, true), i);
+                f.SetValue(target, array);
+            }
+    }
+
+    static object FromJson(JsonElement json, Type type)
+    {
+        if (type.IsArray)
+        {
+            var items = json.EnumerateArray().ToArray();
+            var array = System.Array.CreateInstance(type.GetElementType(), items.Length);
+            for (int i = 0; i < items.Length; i++) array.SetValue(FromJson(items[i], type.GetElementType()), i);
+            return array;
+        }
+        if (typeof(ScriptableObject).IsAssignableFrom(type)) return assets[json.GetString()];
+        if (type.IsEnum) return Enum.Parse(type, json.GetString());
+        if (json.ValueKind == JsonValueKind.Object)
+        {
+            var o = Activator.CreateInstance(type);
+            SetFields(o, json);
+            return o;
+        }
+        return json.Deserialize(type);
+    }
+}

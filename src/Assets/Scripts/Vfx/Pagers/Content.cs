@@ -1,0 +1,4 @@
+public static class Content
+{
+    public const int Locked = 0;
+}

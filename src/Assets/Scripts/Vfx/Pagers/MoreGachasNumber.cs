@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MoreGachasNumber : MonoBehaviour
+{
+    public static MoreGachasNumber instance;
+    void Awake() { instance = this; }
+}

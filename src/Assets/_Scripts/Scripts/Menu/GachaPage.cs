@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GachaPage : MonoBehaviour
+{
+    public void PrepareForCollection(MetaCategory.Collection collection) { }
+    public void RefreshCoinsButtons() { }
+    public void CheckFree() { }
+    public void Delete() { }
+}

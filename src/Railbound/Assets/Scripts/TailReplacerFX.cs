@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TailReplacerFX : MonoBehaviour
+{
+    public Material material;
+}

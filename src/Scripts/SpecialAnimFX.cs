@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SpecialAnimFX : MonoBehaviour
+{
+    public void Init()
+    {
+    }
+    public void Prog(float _t)
+    {
+    }
+}

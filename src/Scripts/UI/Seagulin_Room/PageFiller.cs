@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PageFiller : MonoBehaviour
+{
+    public virtual void UpdatePage() { }
+}

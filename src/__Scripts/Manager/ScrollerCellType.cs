@@ -1,0 +1,1 @@
+public enum ScrollerCellType { Cat, Skin }
