@@ -34,7 +34,7 @@ public static class Scenes
 
     // Arrays the code indexes at fixed positions: their length; other arrays get DefaultLength placeholders.
     static readonly Dictionary<string, int> arrayLengths = new Dictionary<string, int> {
-        { "BoatMeta.icons", 4 },
+        { "BoatMeta.icons", 4 }, { "QuestsBoard.quest1Icons", 2 }, { "QuestsBoard.quest2Icons", 4 }, { "QuestsBoard.quest3Icons", 4 },
     };
     const int DefaultLength = 4;
 
@@ -86,17 +86,10 @@ public static class Scenes
         var parts = path.Split('/');
         Type type;
         if (!resourceFolders.TryGetValue(parts[0], out type)) type = game.GetType(parts[parts.Length - 1]);
-        prefabs[path] = prefab = MakePrefab(type, parts[parts.Length - 1]);
+        prefabs[path] = prefab = new GameObject(parts[parts.Length - 1]);
+        EngineLoop.MakePrefab(prefab);
+        Fill(prefab.AddComponent(type), prefab, 0, true);
         return prefab;
-    }
-
-    static GameObject MakePrefab(Type type, string name)
-    {
-        var go = new GameObject(name);
-        EngineLoop.MakePrefab(go);
-        var c = go.AddComponent(type);
-        Fill(c, go, 0, true);
-        return go;
     }
 
     // Every serialized field still null gets a blank placeholder of its type.
@@ -108,18 +101,22 @@ public static class Scenes
                 if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
                 JsonElement json;
                 if (sceneValues.TryGetValue(t.Name + "." + f.Name, out json)) { f.SetValue(c, FromJson(json, f.FieldType)); continue; }
-                if (f.GetValue(c) != null) continue;
-                object value = f.FieldType.IsArray
-                    ? Array(f.FieldType.GetElementType(), t.Name + "." + f.Name, owner, depth, inPrefab)
-                    : Placeholder(f.FieldType, f.Name, owner, depth, inPrefab);
-                if (value != null) f.SetValue(c, value);
+                string key = t.Name + "." + f.Name;
+                var current = f.GetValue(c) as Array;
+                if (f.FieldType.IsArray && (current == null || arrayLengths.ContainsKey(key) || current.Length > 0 && current.GetValue(0) == null))
+                    f.SetValue(c, Array(f.FieldType.GetElementType(), key, current, owner, depth, inPrefab));
+                else if (f.GetValue(c) == null)
+                {
+                    var value = Placeholder(f.FieldType, f.Name, owner, depth, inPrefab);
+                    if (value != null) f.SetValue(c, value);
+                }
             }
     }
 
-    static Array Array(Type element, string key, GameObject owner, int depth, bool inPrefab)
+    static Array Array(Type element, string key, Array current, GameObject owner, int depth, bool inPrefab)
     {
         int length;
-        if (!arrayLengths.TryGetValue(key, out length)) length = DefaultLength;
+        if (!arrayLengths.TryGetValue(key, out length)) length = current != null ? current.Length : DefaultLength;
         if (typeof(ScriptableObject).IsAssignableFrom(element)) length = 0;
         var array = System.Array.CreateInstance(element, length);
         for (int i = 0; i < length; i++) array.SetValue(Placeholder(element, key + i, owner, depth, inPrefab), i);
@@ -132,12 +129,14 @@ public static class Scenes
         {
             Type prefabType;
             if (prefabFields.TryGetValue(name, out prefabType)) return Prefab("Prefabs/" + name + "/" + prefabType.Name);
-            return Child(name, owner).gameObject;
+            var go = Child(name, owner);
+            if (name.ToLower().Contains("popup")) go.SetActive(false);
+            return go;
         }
         if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(name, owner, type == typeof(RectTransform)).transform;
         if (typeof(Component).IsAssignableFrom(type))
         {
-            if (type.IsAbstract || depth > 3) return null;
+            if (type.IsAbstract || type.Assembly == game && depth > 3) return null;
             Component found;
             if (!inPrefab && sceneObjects.TryGetValue(type, out found)) return found;
             var child = Child(name, owner, typeof(UnityEngine.UI.Graphic).IsAssignableFrom(type));
@@ -209,6 +208,12 @@ public static class Scenes
             var array = System.Array.CreateInstance(type.GetElementType(), items.Length);
             for (int i = 0; i < items.Length; i++) array.SetValue(FromJson(items[i], type.GetElementType()), i);
             return array;
+        }
+        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+        {
+            var list = (IList)Activator.CreateInstance(type);
+            foreach (var item in json.EnumerateArray()) list.Add(FromJson(item, type.GetGenericArguments()[0]));
+            return list;
         }
         if (typeof(ScriptableObject).IsAssignableFrom(type)) return assets[json.GetString()];
         if (type.IsEnum) return Enum.Parse(type, json.GetString());

@@ -61,6 +61,7 @@ public class Director : MonoBehaviour {
         GeneralStats.Initialize(relicList, catList, skinList, world, levelList, dailySystem);
 
         SaveCentral.Initialize();
+        StaticAnalytics.Initialize();
 
 		firstInit = new PrefBool("firstInit", Pref.MergeType.Greater, false);
 		SaveCentral.AddPref(firstInit);

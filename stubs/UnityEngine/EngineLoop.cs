@@ -112,7 +112,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException ex)
             {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                Debug.LogException(ex.InnerException);
                 return null;
             }
         }

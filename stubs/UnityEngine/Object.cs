@@ -270,7 +270,10 @@ namespace UnityEngine
             while (stack.Count > 0)
             {
                 var top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception ex) { Debug.LogException(ex); done = true; return; }
+                if (!more) { stack.Pop(); continue; }
                 var y = top.Current;
                 if (y is WaitForSeconds w) { resumeAt = Time.time + w.seconds; return; }
                 if (y is Coroutine c) { waitingFor = c; return; }

@@ -145,6 +145,9 @@ namespace UnityEngine
         public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+        /// <summary>As in Unity, an exception in a MonoBehaviour's message is logged and the frame goes on; counted here.</summary>
+        public static int exceptions;
+        public static void LogException(Exception exception) { exceptions++; Console.Error.WriteLine(exception); }
     }
 
     public class Camera : Behaviour
@@ -253,4 +256,40 @@ namespace UnityEngine.Assertions
 {
     /// <summary>Imported by the game, no member called.</summary>
     public static class Assert { }
+}
+
+namespace UnityEngine
+{
+    /// <summary>The platform's game service (Game Center / Google Play Games). There is none on this machine: signing in
+    /// fails unless <c>deviceAccount</c> names an account (a test may set it). Achievement progress is recorded.</summary>
+    public static class Social
+    {
+        public static string deviceAccount;
+        public static readonly SocialPlatforms.Impl.LocalUser localUser = new SocialPlatforms.Impl.LocalUser();
+        /// <summary>Progress (0-100) reported per achievement id.</summary>
+        public static readonly Dictionary<string, double> reportedProgress = new Dictionary<string, double>();
+        public static int leaderboardsShown;
+
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            if (localUser.authenticated) reportedProgress[achievementID] = progress;
+            if (callback != null) callback(localUser.authenticated);
+        }
+        public static void ShowLeaderboardUI() { leaderboardsShown++; }
+    }
+}
+
+namespace UnityEngine.SocialPlatforms.Impl
+{
+    public class LocalUser
+    {
+        public bool authenticated { get; private set; }
+        public string id { get; private set; } = "";
+        public void Authenticate(Action<bool> callback)
+        {
+            authenticated = Social.deviceAccount != null;
+            id = authenticated ? Social.deviceAccount : "";
+            callback(authenticated);
+        }
+    }
 }

@@ -43,6 +43,7 @@ namespace UnityEngine.EventSystems
     public class UIBehaviour : MonoBehaviour
     {
         protected virtual void Start() { }
+        public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
     public class EventSystem : UIBehaviour

@@ -91,7 +91,7 @@ public class PrefLevel : Pref
 			currentXP.SetValue(c_cXP);
 		}
 		
-		SetDirty(newIsDirty);
+		SetDirty(newIsDirty, false);
 
 		return expectedAPICalls;
 	}

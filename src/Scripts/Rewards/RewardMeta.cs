@@ -50,7 +50,7 @@ public class RewardMeta : ScriptableObject
     {
         GetServerVars();
         Tutorial.instance.GetQuestReward();
-        WoloAudio.WEvent("popup");
+        MelvovexAudio.WEvent("popup");
         FishingPopup menu = PopupPool.Instance.ReusePopup<FishingPopup>();
         menu.ForceQuestMenu();
         menu.ForceOrder(QuestsBoard.instance.questCanvas.sortingOrder + 3);

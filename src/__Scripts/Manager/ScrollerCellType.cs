@@ -1,1 +1,2 @@
+//What a ScrollerCell of the crew editor holds.
 public enum ScrollerCellType { Cat, Skin }

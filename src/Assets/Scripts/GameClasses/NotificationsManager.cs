@@ -38,7 +38,7 @@ public static class NotificationsManager
     {
         for (int j = 0; j < GeneralStats.GetZonesUnlocked(); j++)
         {
-            BoatContent bC = GeneralStats.zoneMetas[j].boats[0];
+            BoatMeta bC = GeneralStats.zoneMetas[j].boats[0];
             for (int i = 1; i < bC.slots.Length; i++)
             {
                 if (bC.slots[i].timerStartPref.content > 0)
@@ -70,7 +70,7 @@ public static class NotificationsManager
 
         for (int j = 0; j < GeneralStats.GetZonesUnlocked(); j++)
         {
-            BoatContent bC = GeneralStats.zoneMetas[j].boats[0];
+            BoatMeta bC = GeneralStats.zoneMetas[j].boats[0];
             for (int i = 1; i < bC.slots.Length; i++)
             {
                 if (bC.slots[i].timerStartPref.content > 0)
@@ -87,7 +87,7 @@ public static class NotificationsManager
 
         for (int j = 0; j < GeneralStats.GetZonesUnlocked(); j++)
         {
-            BoatContent bC = GeneralStats.zoneMetas[j].boats[0];
+            BoatMeta bC = GeneralStats.zoneMetas[j].boats[0];
 
             int timeLeftConstruction = bC.upgradeStart.content > 0 ? (int)(bC.upgradeStart.content + bC.UpgradeTime() - GeneralStats.NowSeconds()) : -1;
             if (timeLeftConstruction > 0 && timeLeftConstruction < 10)
@@ -120,7 +120,7 @@ public static class NotificationsManager
         int count = 0;
         for (int j = 0; j < GeneralStats.GetZonesUnlocked(); j++)
         {
-            BoatContent bC = GeneralStats.zoneMetas[j].boats[0];
+            BoatMeta bC = GeneralStats.zoneMetas[j].boats[0];
             for (int i = 1; i < bC.slots.Length; i++)
             {
                 if (bC.slots[i].timerStartPref.content > 0)
@@ -145,7 +145,7 @@ public static class NotificationsManager
     {
         for (int j = 0; j < GeneralStats.GetZonesUnlocked(); j++)
         {
-            BoatContent bC = GeneralStats.zoneMetas[j].boats[0];
+            BoatMeta bC = GeneralStats.zoneMetas[j].boats[0];
 
             int timeLeftConstruction = bC.upgradeStart.content > 0 ? (int)(bC.upgradeStart.content + bC.UpgradeTime() - GeneralStats.NowSeconds()) : -1;
             if (timeLeftConstruction > 10)

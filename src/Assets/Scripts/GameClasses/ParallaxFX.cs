@@ -1,5 +1,4 @@
-using UnityEngine;
-
-public class ParallaxFX : MonoBehaviour {
+// Speed factor of the scrolling scenery; the zone's reveal animation drives it from the boat's speed back to 1.
+public class ParallaxFX {
     public static float globalSpeed = 1.0f;
 }

@@ -178,7 +178,7 @@ public class Zone : MonoBehaviour {
             }
         }
         if(waitingPick && Input.GetMouseButtonDown(0)) {
-            WoloAudio.WEvent("map_animation_end");
+            MelvovexAudio.WEvent("map_animation_end");
             if(lastRewardType == 3) {
                 DailySystem.QuestEvent(QuestType.OpenBell, 1);
             }

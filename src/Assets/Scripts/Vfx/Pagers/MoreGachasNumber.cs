@@ -1,7 +1,20 @@
 using UnityEngine;
+using UnityEngine.UI;
 
+//How many bells of a purchase are still to open.
 public class MoreGachasNumber : MonoBehaviour
 {
     public static MoreGachasNumber instance;
-    void Awake() { instance = this; }
+    public Text number;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    void Update()
+    {
+        number.enabled = GeneralStats.bellsLeft > 0;
+        number.text = GeneralStats.bellsLeft.ToString();
+    }
 }

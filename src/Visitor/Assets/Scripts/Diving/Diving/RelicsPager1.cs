@@ -257,11 +257,11 @@ public class RelicsPager1 : Interface, IBeginDragHandler, IEndDragHandler, IDrag
         unusedPageFillerRelic = usedPageFillerRelic;
         usedPageFillerRelic = temp;
 
-        usedPageFillerRelic.MarkNoNew();
-
         unusedPageFillerRelic.ResetBlinks();
 
         UpdateUsedPageFillerRelic(pageIndex);
+
+        usedPageFillerRelic.MarkNoNew();
 
         delta += right ? pageDistance : -pageDistance;
 

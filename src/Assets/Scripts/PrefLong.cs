@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PrefLong : Pref
+{
+	long value;
+	long def;
+	bool loaded;
+
+	public PrefLong(string _key, Pref.MergeType _merge, long _default, bool _preload = false, string _prefix = "")
+	{
+		key = _key;
+		merge = _merge;
+		def = _default;
+		prefix = _prefix;
+		if (_preload)
+			Load();
+	}
+
+	public long content { get { if (!loaded) Load(); return value; } }
+
+	// _save: the save file is written now (otherwise with the engine's next save)
+	public void SetValue(long _value, bool _save = true)
+	{
+		if (content != _value)
+			Changed();
+		value = _value;
+		Save();
+		if (_save)
+			PlayerPrefs.Save();
+	}
+
+	void Load()
+	{
+		value = long.Parse(PlayerPrefs.GetString(saveKey, def.ToString()));
+		loaded = true;
+	}
+
+	public override void Save()
+	{
+		PlayerPrefs.SetString(saveKey, content.ToString());
+	}
+
+	public override void UploadReq(Dictionary<string,object> _updater, string _path, bool _force = false)
+	{
+		if ((_force || dirty) && merge != MergeType.Local)
+			_updater[_path + key] = content;
+	}
+
+	public override void SetDirty(bool _value, bool _deferred = false)
+	{
+		dirty = _value;
+		if (_value && incremental)
+			synced = content;
+	}
+
+	public override int Merge(object _value, SaveCentral.SyncState _syncState, bool _override = false)
+	{
+		bool newIsDirty;
+		value = Merged(content, Convert.ToInt64(_value), _override, out newIsDirty);
+		Save();
+		dirty = newIsDirty;
+		return 1;
+	}
+
+	public override void Erase()
+	{
+		PlayerPrefs.DeleteKey(saveKey);
+		PlayerPrefs.DeleteKey(saveKey + ".synced");
+		value = def;
+		loaded = true;
+	}
+}
