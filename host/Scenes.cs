@@ -93,12 +93,21 @@ public static class Scenes
     }
 
     // Every serialized field still null gets a blank placeholder of its type.
+    static readonly List<Type> filling = new List<Type>();
     static void Fill(Component c, GameObject owner, int depth, bool inPrefab)
+    {
+        filling.Add(c.GetType());
+        try { FillFields(c, owner, depth, inPrefab); }
+        finally { filling.RemoveAt(filling.Count - 1); }
+    }
+
+    static void FillFields(Component c, GameObject owner, int depth, bool inPrefab)
     {
         for (var t = c.GetType(); t != null && t.Assembly == game; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                if (f.GetCustomAttribute<HideInInspector>() != null) continue; // set by the code, not in the scene
                 JsonElement json;
                 if (sceneValues.TryGetValue(t.Name + "." + f.Name, out json)) { f.SetValue(c, FromJson(json, f.FieldType)); continue; }
                 string key = t.Name + "." + f.Name;
@@ -136,9 +145,10 @@ public static class Scenes
         if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(name, owner, type == typeof(RectTransform)).transform;
         if (typeof(Component).IsAssignableFrom(type))
         {
-            if (type.IsAbstract || type.Assembly == game && depth > 3) return null;
+            // The sailors (Cat, Skin) come from SailorPool at run time.
             Component found;
             if (!inPrefab && sceneObjects.TryGetValue(type, out found)) return found;
+            if (type.IsAbstract || type == typeof(Cat) || type == typeof(Skin) || filling.Contains(type)) return null;
             var child = Child(name, owner, typeof(UnityEngine.UI.Graphic).IsAssignableFrom(type));
             var c = child.AddComponent(type);
             if (type.Assembly == game) Fill(c, child, depth + 1, inPrefab);
