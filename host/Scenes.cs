@@ -65,9 +65,11 @@ public static class Scenes
     {
         var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
         camera.transform.position = new Vector3(0, 0, -10);
-        var go = new GameObject("InitEntry");
-        var entry = go.AddComponent<InitEntry>();
-        Fill(entry, go, 0, false);
+        var curtain = new GameObject("Curtain").AddComponent<Curtain>();
+        Fill(curtain, curtain.gameObject, 0, false);
+        var entry = new GameObject("InitEntry").AddComponent<InitEntry>();
+        entry.curtain = curtain;
+        Fill(entry, entry.gameObject, 0, false);
     }
 
     static void BuildMain()

@@ -38,7 +38,7 @@ public static class Game
     {
         for (float t = 0; !condition(); t += Host.FrameTime)
         {
-            Assert.True(t < seconds, "timed out");
+            Assert.True(t < seconds, "timed out in " + UIController.uiState + ", exceptions: " + Debug.exceptions + ", initialized: " + Director.initialized);
             Host.Frame();
         }
     }

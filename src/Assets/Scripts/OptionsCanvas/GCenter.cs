@@ -12,6 +12,9 @@ public static class GCenter {
             ready = true;
             logged = success;
             id = Social.localUser.id;
+            if (success && Director.initialized) {
+                Octahedron.CheckUnlocks(GameControl.instance.CheckUnlocks);
+            }
         });
     }
 
