@@ -18,7 +18,7 @@ public static class Scenes
 
     // The objects of scene "main", in the order their Start runs (Director first, UIController before BackStackAndroid).
     static readonly Type[] mainScene = {
-        typeof(Director), typeof(Options), typeof(GameControl), typeof(Fishing), typeof(UIController), typeof(BackStackAndroid),
+        typeof(Director), typeof(Options), typeof(SocialManager), typeof(Purchases), typeof(HShare), typeof(GameControl), typeof(Fishing), typeof(UIController), typeof(BackStackAndroid),
         typeof(BottleSlots), typeof(Tutorial), typeof(CoinPool), typeof(CoinsController), typeof(PopupPool), typeof(Veil),
         typeof(QuestNotification), typeof(CatExpressionsCentral), typeof(BoyaFX), typeof(FishAnimsFX), typeof(HeightmapProcessorFX),
     };

@@ -16,6 +16,7 @@ public class Curtain : MonoBehaviour {
 
     void Awake() {
         instance = this;
+        finished = false;
         canvasGroup.alpha = 0;
     }
 

@@ -53,5 +53,6 @@ public class SocialManager : MonoBehaviour {
                 break;
         }
         visited = null;
+        GameControl.instance.CheckUnlocks();
     }
 }
