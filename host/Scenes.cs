@@ -78,6 +78,15 @@ public static class Scenes
         events.SetActive(false);
         foreach (var type in mainScene) sceneObjects[type] = new GameObject(type.Name).AddComponent(type);
         ((Director)sceneObjects[typeof(Director)]).eventSystem = events;
+        var hud = new GameObject("HUD labels");
+        for (int i = 0; i < 12; i++)
+        {
+            var label = new GameObject("label" + i, typeof(RectTransform), typeof(UnityEngine.UI.Text), typeof(LocalizedText));
+            label.transform.SetParent(hud.transform, false);
+            var text = label.GetComponent<LocalizedText>();
+            text.index = "interface";
+            text.id = i;
+        }
         foreach (var c in sceneObjects.Values.ToArray()) Fill(c, c.gameObject, 0, false);
     }
 
