@@ -43,6 +43,11 @@ public static class Scenes
         { "Zones", typeof(Zone) }, { "Boats", typeof(Boat) }, { "Cats", typeof(Cat) }, { "Skins", typeof(Skin) },
     };
 
+    // What the scene's designer set by hand beyond the data files, by component type (run after its placeholders).
+    static readonly Dictionary<Type, Action<Component>> arrange = new Dictionary<Type, Action<Component>> {
+        { typeof(Boat), c => ((Boat)c).slots[0].main = true },
+    };
+
     public static string DataDir = Path.Combine(AppContext.BaseDirectory, "Data");
     static Dictionary<string, ScriptableObject> assets;
     static Dictionary<string, JsonElement> sceneValues;
@@ -110,6 +115,8 @@ public static class Scenes
         filling.Add(c.GetType());
         try { FillFields(c, owner, depth, inPrefab); }
         finally { filling.RemoveAt(filling.Count - 1); }
+        Action<Component> a;
+        if (arrange.TryGetValue(c.GetType(), out a)) a(c);
     }
 
     static void FillFields(Component c, GameObject owner, int depth, bool inPrefab)

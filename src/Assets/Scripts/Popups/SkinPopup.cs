@@ -117,7 +117,7 @@ public class SkinPopup : Popup {
         Instantiate(closetMenu);
         ClosetPager.instance.OnExitSkinPopupMeta(meta, openingGachas, newSkin, forceConfetti);
         ClosetPager.instance.SetInitialPageFor(meta);
-        if (moreGachas) {
+        if (moreGachas && GeneralStats.bellsLeft > 0) {
             MoreGachasNumber.instance.gameObject.SetActive(false);
         }
         SailorPool.ReturnSailor(cat, skin);

@@ -17,6 +17,7 @@ public class PopupPool : MonoBehaviour
     {
         Get<SocialCatPopup>();
         Get<RatePopup>();
+        Get<RelicPopup>();
     }
 
     T Get<T>() where T : Popup
