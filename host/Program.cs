@@ -137,7 +137,7 @@ public static class Host
         var start = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
         var e = new PointerEventData(EventSystem.current) { position = start, pressPosition = start };
         Input.Press(new Vector3(start.x, start.y, 0));
-        if (c is IBeginDragHandler begin) begin.OnBeginDrag(e);
+        if (c is IInitializePotentialDragHandler press) press.OnInitializePotentialDrag(e);
         const int steps = 5;
         for (int i = 1; i <= steps; i++)
         {
@@ -145,6 +145,7 @@ public static class Host
             e.position = start + new Vector2(dx * i / steps, dy * i / steps);
             Input.mousePosition = new Vector3(e.position.x, e.position.y, 0);
             Frame();
+            if (i == 1 && c is IBeginDragHandler begin) begin.OnBeginDrag(e);
             if (c is IDragHandler drag) drag.OnDrag(e);
         }
         if (c is IEndDragHandler end) end.OnEndDrag(e);
