@@ -82,7 +82,7 @@ public static class Host
                     releaseNext = true;
                     return "";
                 case "click": return Click(words[1], words.Skip(2).ToArray());
-                case "drag": return Drag(words[1], F(words[2]), F(words[3]));
+                case "drag": return Drag(words[1], F(words[2]), F(words[3]), words.Length > 5 ? new Vector2(F(words[4]), F(words[5])) : new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
                 case "back": Input.KeyUp("escape"); waitUntil = Time.time + FrameTime / 2; return "";
                 case "wait": waitUntil = Time.time + F(words[1]); return "";
                 case "show": return words.Length > 1 ? Show(words[1]) : Screen();
@@ -130,11 +130,10 @@ public static class Host
     }
 
     // A finger dragged over a component: begin, drag and end events to its handlers.
-    static string Drag(string typeName, float dx, float dy)
+    static string Drag(string typeName, float dx, float dy, Vector2 start)
     {
         var c = Live(GameType(typeName));
         if (c == null) return "no live " + typeName + "\n";
-        var start = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
         var e = new PointerEventData(EventSystem.current) { position = start, pressPosition = start };
         Input.Press(new Vector3(start.x, start.y, 0));
         if (c is IInitializePotentialDragHandler press) press.OnInitializePotentialDrag(e);
