@@ -80,6 +80,7 @@ public static class Host
                 case "tap":
                     Input.Press(new Vector3(F(words[1]), F(words[2]), 0));
                     releaseNext = true;
+                    if (Live(typeof(IPointerClickHandler)) is IPointerClickHandler clicked) clicked.OnPointerClick(new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition });
                     return "";
                 case "click": return Click(words[1], words.Skip(2).ToArray());
                 case "drag": return Drag(words[1], F(words[2]), F(words[3]), words.Length > 5 ? new Vector2(F(words[4]), F(words[5])) : new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));

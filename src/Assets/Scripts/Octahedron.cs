@@ -55,13 +55,16 @@ public static class Octahedron
 		nextCheck = Time.time + checkInterval;
 
 		var root = FirebaseDatabase.DefaultInstance.RootReference;
-		var idRead = root.Child("id").GetValueAsync();
-		if (idRead.IsFaulted)
+		var read = root.GetValueAsync();
+		if (read.IsFaulted)
 		{
 			return false;
 		}
-		string cloudId = idRead.Result.Value as string;
+		var cloud = (Dictionary<string, object>)read.Result.Value;
+		string cloudId = cloud.ContainsKey("id") ? (string)cloud["id"] : null;
 		bool join = cloudId != null && cloudId != id.content;
+
+		SaveCentral.Merge(cloud, SaveCentral.SyncState.Cloud, join);
 
 		var updater = new Dictionary<string, object>();
 		if (cloudId == null)
@@ -71,29 +74,11 @@ public static class Octahedron
 				id.SetValue(Guid.NewGuid().ToString("N"));
 			}
 			updater["id"] = id.content;
-			SaveCentral.SetDirty(true);
 		}
-		if (!join)
-		{
-			SaveCentral.UploadReq(updater, false);
-		}
-		if (!Upload(root, updater))
-		{
-			return false;
-		}
-
-		var read = root.GetValueAsync();
-		if (read.IsFaulted)
-		{
-			return false;
-		}
-		SaveCentral.Merge((Dictionary<string, object>)read.Result.Value, SaveCentral.SyncState.Cloud, join);
-		if (join)
+		else if (join)
 		{
 			id.SetValue(cloudId);
 		}
-
-		updater = new Dictionary<string, object>();
 		SaveCentral.UploadReq(updater, false);
 		return Upload(root, updater);
 	}

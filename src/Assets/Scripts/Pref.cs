@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // A value of the player's save: kept on the device (PlayerPrefs under saveKey) and synced with the cloud copy
-// (dirty values go up through UploadReq; the cloud's come down through Merge, by MergeType).
+// (the cloud's come down through Merge; the values the cloud must take are dirty and go up through UploadReq).
+// A value changed since the last sync on one side only keeps that side's; changed on both, its MergeType decides.
 public class Pref
 {
 	public enum MergeType
@@ -14,9 +15,9 @@ public class Pref
 		Incremental,		// counters: the increments made on each device add up
 		IncrementalBoth,	// counts whose sign marks them new (cats, skins): increments add up, the sign follows the side that changed
 		BoatLower,			// times (-1 none): the earliest set one
-		PriorityServer,		// the cloud's value (this device's changes reach the cloud first)
+		PriorityServer,		// the cloud's value
 		Tutorial,			// the further phase; a finished tutorial (negative) stays finished
-		UploadChanges		// this device's value, uploaded; the cloud's only when restoring a device
+		UploadChanges		// this device's value
 	}
 
 	public string key;
@@ -58,29 +59,34 @@ public class Pref
 	{
 	}
 
-	protected bool incremental { get { return merge == MergeType.Incremental || merge == MergeType.IncrementalBoth; } }
-
-	// A change made here: it goes up with the next upload. Incremental values go up as increments, at the merge.
-	protected void Changed()
+	// The cloud's value at the last sync (null: never synced): a value that differs from it was changed on that side.
+	protected string synced
 	{
-		if (!incremental)
-			dirty = true;
+		get { return PlayerPrefs.GetString(saveKey + ".synced", null); }
+		set { PlayerPrefs.SetString(saveKey + ".synced", value); }
 	}
 
-	// Incremental values: what the cloud held at the last sync, so the increments made since then add to the cloud's.
-	protected long synced
-	{
-		get { return long.Parse(PlayerPrefs.GetString(saveKey + ".synced", "0")); }
-		set { PlayerPrefs.SetString(saveKey + ".synced", value.ToString()); }
-	}
-
-	// The value a merge keeps, by MergeType (numbers, bools as 0/1); _dirty when the cloud must take it.
+	// The value a merge keeps (numbers, bools as 0/1); _dirty when the cloud must take it.
 	protected long Merged(long _local, long _cloud, bool _override, out bool _dirty)
 	{
+		string s = synced;
+		long b = s == null ? 0 : long.Parse(s);
 		long v;
 		if (merge == MergeType.Local)
 			v = _local;
-		else if (_override || merge == MergeType.PriorityServer)
+		else if (_override)
+			v = _cloud;
+		else if (merge == MergeType.Incremental)
+			v = _cloud + _local - b;
+		else if (merge == MergeType.IncrementalBoth)
+		{
+			v = Math.Abs(_cloud) + Math.Abs(_local) - Math.Abs(b);
+			if ((_local != b ? _local : _cloud) < 0)
+				v = -v;
+		}
+		else if (s != null && _cloud == b)
+			v = _local;
+		else if (s != null && _local == b)
 			v = _cloud;
 		else switch (merge)
 		{
@@ -88,17 +94,11 @@ public class Pref
 			case MergeType.Lower: v = Math.Min(_local, _cloud); break;
 			case MergeType.BoatLower: v = _local < 0 ? _cloud : _cloud < 0 ? _local : Math.Min(_local, _cloud); break;
 			case MergeType.Tutorial: v = _local < 0 || _cloud < 0 ? Math.Min(_local, _cloud) : Math.Max(_local, _cloud); break;
-			case MergeType.Incremental: v = _cloud + _local - synced; break;
-			case MergeType.IncrementalBoth:
-				long s = synced;
-				v = Math.Abs(_cloud) + Math.Abs(_local) - Math.Abs(s);
-				if ((_local != s ? _local : _cloud) < 0)
-					v = -v;
-				break;
+			case MergeType.PriorityServer: v = _cloud; break;
 			default: v = _local; break;
 		}
-		if (incremental)
-			synced = v;
+		if (merge != MergeType.Local)
+			synced = _cloud.ToString();
 		_dirty = v != _cloud && merge != MergeType.Local;
 		return v;
 	}

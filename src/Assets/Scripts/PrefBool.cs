@@ -24,7 +24,7 @@ public class PrefBool : Pref
 	public void SetValue(bool _value, bool _save = true)
 	{
 		if (content != _value)
-			Changed();
+			dirty = true;
 		value = _value;
 		Save();
 		if (_save)
@@ -48,6 +48,14 @@ public class PrefBool : Pref
 			_updater[_path + key] = content;
 	}
 
+	// false: the cloud holds this value now
+	public override void SetDirty(bool _value, bool _deferred = false)
+	{
+		dirty = _value;
+		if (!_value && merge != MergeType.Local)
+			synced = (content ? 1 : 0).ToString();
+	}
+
 	public override int Merge(object _value, SaveCentral.SyncState _syncState, bool _override = false)
 	{
 		bool newIsDirty;
@@ -60,6 +68,7 @@ public class PrefBool : Pref
 	public override void Erase()
 	{
 		PlayerPrefs.DeleteKey(saveKey);
+		PlayerPrefs.DeleteKey(saveKey + ".synced");
 		value = def;
 		loaded = true;
 	}

@@ -24,7 +24,7 @@ public class PrefInt : Pref
 	public void SetValue(int _value, bool _save = true)
 	{
 		if (content != _value)
-			Changed();
+			dirty = true;
 		value = _value;
 		Save();
 		if (_save)
@@ -53,11 +53,12 @@ public class PrefInt : Pref
 		return dirty;
 	}
 
+	// false: the cloud holds this value now
 	public override void SetDirty(bool _value, bool _deferred = false)
 	{
 		dirty = _value;
-		if (_value && incremental)
-			synced = content;
+		if (!_value && merge != MergeType.Local)
+			synced = content.ToString();
 	}
 
 	public override int Merge(object _value, SaveCentral.SyncState _syncState, bool _override = false)

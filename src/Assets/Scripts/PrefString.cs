@@ -23,7 +23,7 @@ public class PrefString : Pref
 	public void SetValue(string _value, bool _save = true)
 	{
 		if (content != _value)
-			Changed();
+			dirty = true;
 		value = _value;
 		Save();
 		if (_save)
@@ -47,12 +47,25 @@ public class PrefString : Pref
 			_updater[_path + key] = content;
 	}
 
-	// Text has no order: the cloud's value on PriorityServer or when restoring a device, this device's otherwise.
+	// false: the cloud holds this value now
+	public override void SetDirty(bool _value, bool _deferred = false)
+	{
+		dirty = _value;
+		if (!_value && merge != MergeType.Local)
+			synced = content;
+	}
+
+	// Text has no order: changed on both sides, the cloud's on PriorityServer, this device's otherwise.
 	public override int Merge(object _value, SaveCentral.SyncState _syncState, bool _override = false)
 	{
 		string cloud = (string)_value;
-		string local = content;
-		value = merge != MergeType.Local && (_override || merge == MergeType.PriorityServer) ? cloud : local;
+		string s = synced;
+		if (merge != MergeType.Local)
+		{
+			if (_override || cloud != s && (content == s || merge == MergeType.PriorityServer))
+				value = cloud;
+			synced = cloud;
+		}
 		Save();
 		dirty = content != cloud && merge != MergeType.Local;
 		return 1;
@@ -61,6 +74,7 @@ public class PrefString : Pref
 	public override void Erase()
 	{
 		PlayerPrefs.DeleteKey(saveKey);
+		PlayerPrefs.DeleteKey(saveKey + ".synced");
 		value = def;
 		loaded = true;
 	}

@@ -555,6 +555,7 @@ public class UIController : Interface
     }
     public void CloseMenu()
     {
+        BackStackAndroid.stack.Remove(MenuController.instance);
         Destroy(auxMainMenu);
     }
     public void ShowEditMenu()

@@ -30,6 +30,10 @@ public class RatePopup : Popup {
     public override void Back() {
         MelvovexAudio.WEvent("button");
         UIController.instance.ClosedMenu();
+        ClosetPager.isOnPopup = false;
+        if (ClosetPager.instance != null) {
+            ClosetPager.instance.isShowingPopup = false;
+        }
         gameObject.SetActive(false);
         active = false;
         base.Back();

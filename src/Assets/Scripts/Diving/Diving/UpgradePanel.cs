@@ -44,13 +44,19 @@ public class UpgradePanel : MonoBehaviour
         }
     }
 
+    // Pays the next state's costs and starts its construction (UIController counts it down and opens it).
     public void Buy()
     {
         BoatMeta meta = GameControl.instance.boat.meta;
+        int wood = meta.r_woodCosts[meta.state.content].content;
+        int coin = meta.r_coinCosts[meta.state.content].content;
+        int hard = meta.r_hardCoinCosts[meta.state.content].content;
+        if (GeneralStats.wood.content < wood || GeneralStats.coins.content < coin || GeneralStats.hardCoins.content < hard)
+            return;
         MelvovexAudio.WEvent("buy");
-        GeneralStats.AddWood(-meta.r_woodCosts[lvl - 1].content);
-        GeneralStats.AddCoins(-meta.r_coinCosts[lvl - 1].content);
-        GeneralStats.AddHard(-meta.r_hardCoinCosts[lvl - 1].content);
+        GeneralStats.AddWood(-wood);
+        GeneralStats.AddCoins(-coin);
+        GeneralStats.AddHard(-hard);
         meta.upgradeStart.SetValue(GeneralStats.NowSeconds());
         GameControl.instance.boat.PauseSlotTimers();
 

@@ -180,7 +180,6 @@ public class RelicsPager1 : Interface, IBeginDragHandler, IEndDragHandler, IDrag
 
         SetCurrentPage(startingPage);
         SetPageSelectionImagesColor(startingPage);
-        unusedPageFillerRelic.metaList = metaPages[1];
         UpdateUsedPageFillerRelic(startingPage);
         CheckNavigationButtons();
         usedPageFillerRelic.MarkNoNew();
