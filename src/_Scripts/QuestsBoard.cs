@@ -495,6 +495,7 @@ public class QuestsBoard : Interface
 
             GeneralStats.AddHard(-price);
             DailySystem.hardResetTimes.SetValue(DailySystem.hardResetTimes.content + 1);
+            BackStackAndroid.stack.Remove(this);
             Start();
         }
         else

@@ -28,6 +28,7 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    [Serializable]
     public class UnityEvent
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();

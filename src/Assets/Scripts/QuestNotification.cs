@@ -61,6 +61,7 @@ public class QuestNotification : MonoBehaviour
 		shown = false;
 		tutorial = false;
 		isReady = false;
+		isComplete = false;
 		UIController.instance.delayedNotifications = false;
 	}
 
