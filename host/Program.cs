@@ -85,6 +85,7 @@ public static class Host
                 case "click": return Click(words[1], words.Skip(2).ToArray());
                 case "drag": return Drag(words[1], F(words[2]), F(words[3]), words.Length > 5 ? new Vector2(F(words[4]), F(words[5])) : new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
                 case "back": Input.KeyUp("escape"); waitUntil = Time.time + FrameTime / 2; return "";
+                case "focus": EngineLoop.ApplicationFocus(bool.Parse(words[1])); return "";
                 case "wait": waitUntil = Time.time + F(words[1]); return "";
                 case "show": return words.Length > 1 ? Show(words[1]) : Screen();
                 case "quit": Application.Quit(); return "";
@@ -100,7 +101,8 @@ public static class Host
 
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-    static Type GameType(string name) { return typeof(Director).Assembly.GetType(name, true); }
+    // A game type, or a stand-in's by its full name (e.g. Area730.Notifications.AndroidNotifications).
+    static Type GameType(string name) { return typeof(Director).Assembly.GetType(name) ?? typeof(GameObject).Assembly.GetType(name, true); }
 
     /// <summary>The live (active) component of a game type, as the scene's button would reach it.</summary>
     public static Component Live(Type type)
@@ -172,6 +174,8 @@ public static class Host
     public static string Show(string target)
     {
         int dot = target.IndexOf('.');
+        while (typeof(Director).Assembly.GetType(target.Substring(0, dot)) == null && typeof(GameObject).Assembly.GetType(target.Substring(0, dot)) == null)
+            dot = target.IndexOf('.', dot + 1);
         var type = GameType(target.Substring(0, dot));
         object value = type;
         foreach (var name in target.Substring(dot + 1).Split('.'))

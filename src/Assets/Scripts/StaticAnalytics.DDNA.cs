@@ -92,8 +92,8 @@ public static class StaticAnalytics
 
             StaticAnalytics_DDNA.Initialize();
 
-            ReturnedApplication();
             initialized = true;
+            ReturnedApplication();
         }
     }
 

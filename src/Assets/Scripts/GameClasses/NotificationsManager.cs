@@ -16,7 +16,7 @@ public static class NotificationsManager
             CheckAvoidNotif();
             timer = 0;
         }
-        if (!scheduled)
+        if (!scheduled && Options.notificationsEnabled.content)
         {
             ClearAll();
             CancelAll();

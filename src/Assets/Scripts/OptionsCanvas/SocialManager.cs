@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 // Opens the game's social pages and store pages; coming back to the game after a visit counts as the like, the rating or the install.
 public class SocialManager : MonoBehaviour {
@@ -7,19 +6,21 @@ public class SocialManager : MonoBehaviour {
     public static bool leftApp;
     static string visited;
 
-    static readonly Dictionary<string, string> urls = new Dictionary<string, string> {
-        { "facebook", "https://www.facebook.com/SailorCatsGame" },
-        { "twitter", "https://twitter.com/SailorCatsGame" },
-        { "instagram", "https://www.instagram.com/sailorcatsgame" },
-        { "youtube", "https://www.youtube.com/c/SailorCats" },
-        { "rate", "market://details?id=com.fendalor.sailorcats" },
-        { "hop", "market://details?id=com.fendalor.happyhop" },
-        { "web", "https://www.fendalor.com" }
-    };
-
     public static void UrlClick(string _key) {
         visited = _key;
-        Application.OpenURL(urls[_key]);
+        Application.OpenURL(Url(_key));
+    }
+
+    static string Url(string _key) {
+        switch (_key) {
+            case "facebook": return "https://www.facebook.com/SailorCatsGame";
+            case "twitter": return "https://twitter.com/SailorCatsGame";
+            case "instagram": return "https://www.instagram.com/sailorcatsgame";
+            case "youtube": return "https://www.youtube.com/c/SailorCats";
+            case "rate": return "market://details?id=com.fendalor.sailorcats";
+            case "hop": return "market://details?id=com.fendalor.happyhop";
+            default: return "https://www.fendalor.com";
+        }
     }
 
     void OnApplicationFocus(bool _focus) {

@@ -1,0 +1,101 @@
+using System.IO;
+using System.Linq;
+using DeltaDNA;
+using UnityEngine;
+using Xunit;
+
+public class StoreTests
+{
+    // A player past the tutorial, with the given extra save keys.
+    static void Boot(string prefs = "")
+    {
+        var save = Game.Temp();
+        File.WriteAllText(Path.Combine(save, "playerprefs.json"), "{\"tutorialPhase\": -1, \"firstInit\": 1" + prefs + "}");
+        Game.Boot(save);
+        Game.Until(() => UIController.uiState == UIState.Main, 10);
+    }
+
+    // The player leaves for the page opened and comes back to the game.
+    static void LeaveAndReturn()
+    {
+        EngineLoop.ApplicationFocus(false);
+        EngineLoop.ApplicationFocus(true);
+        Game.Wait(0.5f);
+    }
+
+    static int Trades() { return DDNA.Instance.events.Count(e => e.Name == "transaction" && (string)e.parameters["transactionType"] == "TRADE"); }
+
+    [Fact]
+    public void AMoneyPurchaseIsRefusedAndGivesNothing()
+    {
+        Boot();
+        Game.Run("click CoinsController.CoinsButton", "click StoreBoard.BuyShells 0", "click StoreBoard.BuyNoAds");
+        Assert.Equal(1, GeneralStats.hardCoins.content);
+        Assert.False(Purchases.noads);
+        Assert.DoesNotContain(DDNA.Instance.events, e => e.Name == "transaction");
+    }
+
+    [Fact]
+    public void ExchangesTradeShellsOrWoodForCoinsWhileAffordableAndRecordTheTrade()
+    {
+        Boot(", \"hardCoins\": 15");
+        var hud = (CoinsController)Host.Live(typeof(CoinsController));
+        int closed = 0;
+        hud.myEvent.AddListener(() => closed++);
+        Game.Run("click CoinsController.CoinsButton", "click StoreBoard.ExchangeHard");
+        Assert.Equal(5, GeneralStats.hardCoins.content);
+        Assert.Equal(1100, GeneralStats.coins.content);
+        Assert.Equal(1, Trades());
+        Assert.Equal(Color.red, StoreBoard.instance.hardExchangePriceText.color);
+        Game.Run("click StoreBoard.ExchangeHard", "click StoreBoard.ExchangeWood");
+        Assert.Equal(5, GeneralStats.hardCoins.content);
+        Assert.Equal(75, GeneralStats.wood.content);
+        Assert.Equal(1300, GeneralStats.coins.content);
+        Assert.Equal(2, Trades());
+        Game.Run("back");
+        Assert.Equal(1, closed);
+        Assert.Equal(UIState.Main, UIController.uiState);
+    }
+
+    [Fact]
+    public void ARewardedVideoDoublesAWoodCatchAndAnInterstitialFollowsAMarkedEvent()
+    {
+        Boot();
+        GeneralStats.AddWood(18); // a catch, as Fishing.Caught gives it
+        UIController.instance.queue.Insert(0, () => PopupPool.Instance.ReusePopup<FishingPopup>().Wood(18, 0));
+        UIController.doInterstitial = true;
+        Game.Wait(0.2f);
+        Assert.True(FishingPopup.instance.getMoreButton.activeSelf);
+        Game.Run("click FishingPopup.PubliButton");
+        Assert.Equal(175 + 18 + 36, GeneralStats.wood.content);
+        Assert.False(Publi.onVideo);
+        Assert.Contains("[numberText] 36", Host.Screen());
+        Game.Run("click FishingPopup.NiceButton");
+        Game.Wait(0.2f);
+        Assert.Equal(new[] { "rewarded", "interstitial" }, IronSource.Agent.shown);
+    }
+
+    [Fact]
+    public void FollowingALinkUnlocksItsSkinOnlyAfterLeavingAndComingBack()
+    {
+        Boot();
+        Game.Run("click UIController.ShowMenu", "click MenuController.ShowOptionsMenu", "click OptionsBoard.OptionsLikeFacebook");
+        ((CatPopup)Host.Live(typeof(CatPopup))).socialButton.onClick.Invoke();
+        Assert.Equal("https://www.facebook.com/SailorCatsGame", Application.openedURLs.Last());
+        EngineLoop.ApplicationFocus(true);
+        Assert.Equal(0, GeneralStats.idSkins[170].state.content);
+        LeaveAndReturn();
+        Assert.NotEqual(0, GeneralStats.idSkins[170].state.content);
+        Assert.True(SkinPopup.instance.gameObject.activeSelf);
+
+        Game.Run("click OptionsBoard.RateApp", "click RatePopup.Rate");
+        LeaveAndReturn();
+        Assert.NotEqual(0, GeneralStats.idSkins[172].state.content);
+
+        PopupPool.Instance.ReusePopup<SocialCatPopup>().PrepareForHappyHop();
+        Game.Run("click SocialCatPopup.Install");
+        LeaveAndReturn();
+        Assert.NotEqual(0, GeneralStats.idSkins[73].state.content);
+        Assert.Equal(6, GeneralStats.hardCoins.content);
+    }
+}
