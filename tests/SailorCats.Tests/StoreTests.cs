@@ -61,6 +61,7 @@ public class StoreTests
     public void ARewardedVideoDoublesAWoodCatchAndAnInterstitialFollowsAMarkedEvent()
     {
         Boot();
+        int shown = IronSource.Agent.shown.Count;
         GeneralStats.AddWood(18); // a catch, as Fishing.Caught gives it
         UIController.instance.queue.Insert(0, () => PopupPool.Instance.ReusePopup<FishingPopup>().Wood(18, 0));
         UIController.doInterstitial = true;
@@ -72,7 +73,7 @@ public class StoreTests
         Assert.Contains("[numberText] 36", Host.Screen());
         Game.Run("click FishingPopup.NiceButton");
         Game.Wait(0.2f);
-        Assert.Equal(new[] { "rewarded", "interstitial" }, IronSource.Agent.shown);
+        Assert.Equal(new[] { "rewarded", "interstitial" }, IronSource.Agent.shown.Skip(shown));
     }
 
     [Fact]
