@@ -166,8 +166,19 @@ public static class Host
         sb.Append('\n');
         foreach (var go in EngineLoop.Live())
             foreach (var t in go.GetComponents<UnityEngine.UI.Text>())
-                if (go.activeInHierarchy && t.enabled && !string.IsNullOrEmpty(t.text)) sb.Append("  [").Append(go.name).Append("] ").Append(t.text.Replace("\n", " / ")).Append('\n');
+                if (go.activeInHierarchy && t.enabled && !string.IsNullOrEmpty(t.text) && Visible(go.transform)) sb.Append("  [").Append(go.name).Append("] ").Append(t.text.Replace("\n", " / ")).Append('\n');
         return sb.ToString();
+    }
+
+    // A text under a faded-out canvas group is not on screen.
+    static bool Visible(Transform t)
+    {
+        for (; t != null; t = t.parent)
+        {
+            var group = t.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha <= 0) return false;
+        }
+        return true;
     }
 
     /// <summary>One value: a static member, or a member of the live component; a save value shows its content.</summary>

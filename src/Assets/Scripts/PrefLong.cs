@@ -1,75 +1,11 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
 
-public class PrefLong : Pref
+public class PrefLong : PrefValue<long>
 {
-	long value;
-	long def;
-	bool loaded;
-
-	public PrefLong(string _key, Pref.MergeType _merge, long _default, bool _preload = false, string _prefix = "")
+	public PrefLong(string _key, Pref.MergeType _merge, long _default, bool _preload = false, string _prefix = "") : base(_key, _merge, _default, _preload, _prefix)
 	{
-		key = _key;
-		merge = _merge;
-		def = _default;
-		prefix = _prefix;
-		if (_preload)
-			Load();
 	}
 
-	public long content { get { if (!loaded) Load(); return value; } }
-
-	// _save: the save file is written now (otherwise with the engine's next save)
-	public void SetValue(long _value, bool _save = true)
-	{
-		if (content != _value)
-			dirty = true;
-		value = _value;
-		Save();
-		if (_save)
-			PlayerPrefs.Save();
-	}
-
-	void Load()
-	{
-		value = long.Parse(PlayerPrefs.GetString(saveKey, def.ToString()));
-		loaded = true;
-	}
-
-	public override void Save()
-	{
-		PlayerPrefs.SetString(saveKey, content.ToString());
-	}
-
-	public override void UploadReq(Dictionary<string,object> _updater, string _path, bool _force = false)
-	{
-		if ((_force || dirty) && merge != MergeType.Local)
-			_updater[_path + key] = content;
-	}
-
-	// false: the cloud holds this value now
-	public override void SetDirty(bool _value, bool _deferred = false)
-	{
-		dirty = _value;
-		if (!_value && merge != MergeType.Local)
-			synced = content.ToString();
-	}
-
-	public override int Merge(object _value, SaveCentral.SyncState _syncState, bool _override = false)
-	{
-		bool newIsDirty;
-		value = Merged(content, Convert.ToInt64(_value), _override, out newIsDirty);
-		Save();
-		dirty = newIsDirty;
-		return 1;
-	}
-
-	public override void Erase()
-	{
-		PlayerPrefs.DeleteKey(saveKey);
-		PlayerPrefs.DeleteKey(saveKey + ".synced");
-		value = def;
-		loaded = true;
-	}
+	protected override long Read(long _default) { return long.Parse(PlayerPrefs.GetString(saveKey, _default.ToString())); }
+	public override void Save() { PlayerPrefs.SetString(saveKey, content.ToString()); }
 }
