@@ -86,6 +86,7 @@ public static class Host
                 case "drag": return Drag(words[1], F(words[2]), F(words[3]), words.Length > 5 ? new Vector2(F(words[4]), F(words[5])) : new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
                 case "back": Input.KeyUp("escape"); waitUntil = Time.time + FrameTime / 2; return "";
                 case "focus": EngineLoop.ApplicationFocus(bool.Parse(words[1])); return "";
+                case "gui": GUI.press = line.Trim().Substring(3).Trim(); return "";
                 case "wait": waitUntil = Time.time + F(words[1]); return "";
                 case "show": return words.Length > 1 ? Show(words[1]) : Screen();
                 case "quit": Application.Quit(); return "";
@@ -164,6 +165,7 @@ public static class Host
             sb.Append("  coins: ").Append(GeneralStats.coins.content).Append("  shells: ").Append(GeneralStats.hardCoins.content)
               .Append("  wood: ").Append(GeneralStats.wood.content).Append("  level: ").Append(GeneralStats.GetCurrentLevel().index + 1);
         sb.Append('\n');
+        foreach (var b in GUI.buttons) sb.Append("  (button) ").Append(b.Key.Replace("\n", " / ")).Append(b.Value == Color.green ? " Passed" : b.Value == Color.red ? " Failed" : "").Append('\n');
         foreach (var go in EngineLoop.Live())
             foreach (var t in go.GetComponents<UnityEngine.UI.Text>())
                 if (go.activeInHierarchy && t.enabled && !string.IsNullOrEmpty(t.text) && Visible(go.transform)) sb.Append("  [").Append(go.name).Append("] ").Append(t.text.Replace("\n", " / ")).Append('\n');

@@ -20,7 +20,7 @@ public static class Scenes
     static readonly Type[] mainScene = {
         typeof(Director), typeof(Options), typeof(SocialManager), typeof(Purchases), typeof(HShare), typeof(GameControl), typeof(Fishing), typeof(UIController), typeof(BackStackAndroid),
         typeof(BottleSlots), typeof(Tutorial), typeof(CoinPool), typeof(CoinsController), typeof(PopupPool), typeof(Veil),
-        typeof(QuestNotification), typeof(CatExpressionsCentral), typeof(BoyaFX), typeof(FishAnimsFX), typeof(HeightmapProcessorFX),
+        typeof(QuestNotification), typeof(CatExpressionsCentral), typeof(BoyaFX), typeof(FishAnimsFX), typeof(HeightmapProcessorFX), typeof(Testling),
     };
 
     // Prefab fields: the component the code fetches from what it instantiates.

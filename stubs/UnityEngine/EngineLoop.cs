@@ -139,6 +139,8 @@ namespace UnityEngine
                 }
             OnFrame?.Invoke();
             foreach (var mb in behaviours.ToArray()) if (mb.started && Running(mb)) Call(mb, "LateUpdate");
+            GUI.buttons.Clear();
+            foreach (var mb in behaviours.ToArray()) if (mb.started && Running(mb)) Call(mb, "OnGUI");
             foreach (var d in toDestroy.ToArray())
                 if (Time.time >= d.Value) { toDestroy.Remove(d); DestroyNow(d.Key); }
             behaviours.RemoveAll(b => b.destroyed);

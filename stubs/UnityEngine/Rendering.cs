@@ -109,11 +109,20 @@ namespace UnityEngine
     }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
+    /// <summary>The immediate-mode GUI: nothing is drawn; the buttons of the last OnGUI pass are listed with their
+    /// colour, and the host presses one by its label's first line.</summary>
     public static class GUI
     {
         public static Color color = Color.white;
-        /// <summary>No immediate-mode GUI is drawn here, so no button is ever pressed.</summary>
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+        public static string press;
+        public static readonly List<KeyValuePair<string, Color>> buttons = new List<KeyValuePair<string, Color>>();
+        public static bool Button(Rect position, string text)
+        {
+            buttons.Add(new KeyValuePair<string, Color>(text, color));
+            if (press == null || text.Split('\n')[0] != press) return false;
+            press = null;
+            return true;
+        }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
     }
 }

@@ -99,4 +99,19 @@ public class StoreTests
         Assert.NotEqual(0, GeneralStats.idSkins[73].state.content);
         Assert.Equal(6, GeneralStats.hardCoins.content);
     }
+
+    [Fact]
+    public void TheDiagnosticsOverlayChecksTheServicesAndReportsPassedOrFailed()
+    {
+        Boot();
+        Testling.active = 0;
+        Game.Run("gui ", "gui Start All", "wait 3");
+        var screen = Host.Screen();
+        foreach (var check in new[] { "Internet access", "Octahedron / " + Octahedron.id.content, "IronSource Video" })
+            Assert.Contains("(button) " + check + "\n  (button) A Passed", screen);
+        Assert.Contains("(button) Game Center\n  (button) A Failed", screen); // not signed in
+        Application.internetReachability = NetworkReachability.NotReachable;
+        Game.Run("gui Clear", "gui Start All", "wait 3");
+        Assert.Contains("(button) Internet access\n  (button) A Failed", Host.Screen());
+    }
 }
