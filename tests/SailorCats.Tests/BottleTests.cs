@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -8,10 +7,7 @@ public class BottleTests
     // A save past the tutorial, on the main screen.
     static void Boot()
     {
-        var dir = Game.Temp();
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"tutorialPhase\": -1}");
-        Game.Boot(dir);
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play("\"tutorialPhase\": -1");
     }
 
     static BottleSlots Slots { get { return BottleSlots.instance; } }

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -10,10 +9,7 @@ public class CollectionTests
     // A played save (tutorial done), on the menu.
     static void OpenMenu()
     {
-        var dir = Game.Temp();
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"tutorialPhase\": 26}");
-        Game.Boot(dir);
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play("\"tutorialPhase\": 26");
         Game.Run("click UIController.ShowMenu", "wait 1");
     }
 

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -11,10 +10,7 @@ public class EditorTests
     // A played save (tutorial done) that also owns two cats and a skin, with the editor open.
     static void OpenEditor()
     {
-        var dir = Game.Temp();
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"tutorialPhase\": 26}");
-        Game.Boot(dir);
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play("\"tutorialPhase\": 26");
         GeneralStats.idCats[1].AddOne();
         GeneralStats.idCats[2].AddOne();
         GeneralStats.idSkins[0].AddOne();

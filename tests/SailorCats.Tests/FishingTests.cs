@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,10 +8,7 @@ public class FishingTests
     // A save past the tutorial, on the main screen.
     static void Boot(string prefs = "\"tutorialPhase\": -1")
     {
-        var dir = Game.Temp();
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{" + prefs + "}");
-        Game.Boot(dir);
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play(prefs);
     }
 
     const string Boat = "tap 828 1190";

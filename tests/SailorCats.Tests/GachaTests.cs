@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,10 +11,7 @@ public class GachaTests
     // A played save (tutorial done) with the gacha open on its first collection.
     static void OpenGacha(int coins)
     {
-        var dir = Game.Temp();
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"tutorialPhase\": -1, \"firstInit\": 1}");
-        Game.Boot(dir);
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play("\"tutorialPhase\": -1, \"firstInit\": 1");
         GeneralStats.AddCoins(coins - GeneralStats.coins.content);
         Game.Run("click UIController.ShowMenu", "click MenuController.ShowGachaMenu", "wait 1");
         hats = GeneralStats.idSkins.Values.Where(s => s.collection == MetaCategory.Collection.Hats).OrderBy(s => s.index).ToArray();

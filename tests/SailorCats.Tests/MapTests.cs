@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -7,15 +6,9 @@ using Xunit;
 // (780, 1680), zone 2 at (300, 1200).
 public class MapTests
 {
-    static void Boot(string dir = null)
+    static void Boot()
     {
-        if (dir == null)
-        {
-            dir = Game.Temp();
-            File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"tutorialPhase\": -1, \"firstInit\": 1}");
-        }
-        Game.Boot(dir);
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play("\"tutorialPhase\": -1, \"firstInit\": 1");
     }
 
     static void LevelPopupShows(string top, string bottom)
@@ -52,7 +45,8 @@ public class MapTests
         Assert.Equal("Sea(Clone)", GameControl.instance.currentZone.name);
         Game.Run("click UIController.MapButton", "wait 1", "click MapController.ChangeZoneButton 1", "wait 1");
 
-        Boot(Game.SaveDir);
+        Game.Boot(Game.SaveDir);
+        Game.Until(() => UIController.uiState == UIState.Main, 10);
         Assert.Equal(1, GeneralStats.currentZone.content);
         Assert.Equal("Island(Clone)", GameControl.instance.currentZone.name);
         Assert.Equal("IslandBoat_0(Clone)", GameControl.instance.boat.name);

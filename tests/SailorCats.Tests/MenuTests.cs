@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Area730.Notifications;
 using UnityEngine;
@@ -9,11 +8,7 @@ public class MenuTests
     // A player past the tutorial; extra save keys and the cloud store's content may be given.
     static void Boot(string prefs = "", string cloud = "{}")
     {
-        var save = Game.Temp();
-        File.WriteAllText(Path.Combine(save, "playerprefs.json"), "{\"tutorialPhase\": -1, \"firstInit\": 1" + prefs + "}");
-        File.WriteAllText(Path.Combine(save, "cloud.json"), cloud);
-        Game.Boot(save, Path.Combine(save, "cloud.json"));
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play("\"tutorialPhase\": -1, \"firstInit\": 1" + prefs, cloud);
     }
 
     static int[] Scheduled() { return AndroidNotifications.scheduled.Select(n => n.id).ToArray(); }

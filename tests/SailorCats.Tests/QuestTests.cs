@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -6,12 +5,9 @@ using Xunit;
 public class QuestTests
 {
     // A save past the tutorial, on the main screen.
-    static void Boot(string prefs = "{\"tutorialPhase\": -1}")
+    static void Boot(string prefs = "\"tutorialPhase\": -1")
     {
-        var dir = Game.Temp();
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), prefs);
-        Game.Boot(dir);
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play(prefs);
     }
 
     static DailyMeta Q(int i) { return DailySystem.currentQuests[i]; }
@@ -80,7 +76,7 @@ public class QuestTests
     [Fact]
     public void AHardResetCostsShellsThatDoubleEachTime()
     {
-        Boot("{\"tutorialPhase\": -1, \"hardCoins\": 25}");
+        Boot("\"tutorialPhase\": -1, \"hardCoins\": 25");
         Complete(0);
         int first = DailySystem.quests[0].content;
         Game.Run("click UIController.QuestButton", "wait 1", "click QuestsBoard.HardResetQuests", "wait 1");
@@ -136,7 +132,7 @@ public class QuestTests
     [Fact]
     public void TutorialQuestsCountOnlyFromTheChestQuestPhase()
     {
-        Boot("{}");
+        Boot("");
         Assert.Equal(new[] { 0, -5, 3 }, System.Array.ConvertAll(DailySystem.quests, q => q.content));
         Assert.Equal(QuestType.FindReliq, Q(1).quest);
         DailySystem.QuestEvent(QuestType.FindReliq, 1);

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using DeltaDNA;
 using UnityEngine;
@@ -9,10 +8,7 @@ public class StoreTests
     // A player past the tutorial, with the given extra save keys.
     static void Boot(string prefs = "")
     {
-        var save = Game.Temp();
-        File.WriteAllText(Path.Combine(save, "playerprefs.json"), "{\"tutorialPhase\": -1, \"firstInit\": 1" + prefs + "}");
-        Game.Boot(save);
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play("\"tutorialPhase\": -1, \"firstInit\": 1" + prefs);
     }
 
     // The player leaves for the page opened and comes back to the game.

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -12,10 +11,7 @@ public class UpgradeTests
 
     static void Boot(int wood, int coins, int shells)
     {
-        var dir = Game.Temp();
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"tutorialPhase\": -1, \"wood\": " + wood + ", \"coins\": " + coins + ", \"hardCoins\": " + shells + "}");
-        Game.Boot(dir);
-        Game.Until(() => UIController.uiState == UIState.Main, 10);
+        Game.Play("\"tutorialPhase\": -1, \"wood\": " + wood + ", \"coins\": " + coins + ", \"hardCoins\": " + shells);
     }
 
     // The upgrade menu opened on the next state's page, and that page's buy button pressed.
