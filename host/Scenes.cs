@@ -48,22 +48,129 @@ public static class Scenes
 
     // What the scene's designer set by hand beyond the data files, by component type (run after its placeholders).
     static readonly Dictionary<Type, Action<Component>> arrange = new Dictionary<Type, Action<Component>> {
-        { typeof(QuestsBoard), c => ((QuestsBoard)c).questCanvas = c.gameObject.AddComponent<Canvas>() },
-        { typeof(Boat), c => { var b = (Boat)c; b.slots[0].main = true; for (int i = 0; i < b.slots.Length; i++) b.slots[i].transform.localPosition = new Vector3(1 - 1.2f * i, 0, 0); } },
-        { typeof(GachaController), c => { var g = (GachaController)c; g.pages = new[] { g.gachaPageA, g.gachaPageB }; var n = Child("moreGachasNumber", c.gameObject); Fill(n.AddComponent<MoreGachasNumber>(), n, 1, true); } },
-        { typeof(MapController), c => { var m = (MapController)c; foreach (var z in m.zones) z.mapController = m; var b = new[] { m.zone0, m.zone1, m.zone2, m.zone3, m.zone4, m.zone5, m.zone6, m.zone7 }; for (int i = 0; i < 8; i++) for (int j = 0; j < 4; j++) b[i][j].position = new Vector3(2.5f * (i % 2 - 1 + (j == 1 || j == 2 ? 1 : 0)), 5 - 2.5f * (i / 2 + (j < 2 ? 1 : 0)), 0); } },
-        { typeof(Fishing), c => { var f = (Fishing)c; f.barToken.SetParent(f.barMain, false); f.barToken.localPosition = new Vector3(0.45f, 0, 0); f.colors = new[] { new Color(1, 0.4f, 0.2f), new Color(1, 0.85f, 0.2f), new Color(0.3f, 0.9f, 0.3f) }; } },
-        { typeof(BottleSlots), c => { var b = (BottleSlots)c; foreach (var t in new Component[] { b.popupTimeText, b.popupBuyText, b.popupUnlockPrice, b.popupText, b.popupTitle, b.popupItem, b.popupTimeBar, b.popupBackground, b.popupTimeGO.transform, b.popupTimeBarGO.transform, b.popupCloseButton.transform, b.popupCoinsCurrency.transform, b.popupShellsCurrency.transform, b.throwButton.transform, b.popupBuyNowButton.transform, b.popupUnlockNowButton.transform }) t.transform.SetParent(b.popup.transform, false); for (int i = 0; i < 3; i++) { b.timeText[i].transform.SetParent(b.timeGO[i].transform, false); b.buyNowButtonsText[i].transform.SetParent(b.buyNowButtons[i].transform, false); b.unlockNowButtonsText[i].transform.SetParent(b.unlockNowButtons[i].transform, false); } } },
-        { typeof(BoyaFX), c => { var t = ((BoyaFX)c).anchorTr; t.SetParent(null); t.position = new Vector3(2.5f, -1, 0); } },
+        { typeof(Boat), c => {
+            var b = (Boat)c;
+            b.slots[0].main = true;
+            for (int i = 0; i < b.slots.Length; i++) b.slots[i].transform.localPosition = new Vector3(1 - 1.2f * i, 0, 0);
+        } },
+        { typeof(Fishing), c => {
+            var f = (Fishing)c;
+            f.barToken.SetParent(f.barMain, false);
+            f.barToken.localPosition = new Vector3(0.45f, 0, 0);
+            f.colors = new[] { new Color(1, 0.4f, 0.2f), new Color(1, 0.85f, 0.2f), new Color(0.3f, 0.9f, 0.3f) };
+        } },
+        { typeof(BoyaFX), c => {
+            var t = ((BoyaFX)c).anchorTr;
+            t.SetParent(null);
+            t.position = new Vector3(2.5f, -1, 0);
+        } },
+        { typeof(BottleSlots), c => {
+            var b = (BottleSlots)c;
+            foreach (var t in new Component[] { b.popupTimeText, b.popupBuyText, b.popupUnlockPrice, b.popupText, b.popupTitle, b.popupItem,
+                b.popupTimeBar, b.popupBackground, b.popupTimeGO.transform, b.popupTimeBarGO.transform, b.popupCloseButton.transform,
+                b.popupCoinsCurrency.transform, b.popupShellsCurrency.transform, b.throwButton.transform, b.popupBuyNowButton.transform,
+                b.popupUnlockNowButton.transform })
+                t.transform.SetParent(b.popup.transform, false);
+            for (int i = 0; i < 3; i++)
+            {
+                b.timeText[i].transform.SetParent(b.timeGO[i].transform, false);
+                b.buyNowButtonsText[i].transform.SetParent(b.buyNowButtons[i].transform, false);
+                b.unlockNowButtonsText[i].transform.SetParent(b.unlockNowButtons[i].transform, false);
+            }
+        } },
+        { typeof(CatPopup), c => {
+            var p = (CatPopup)c;
+            p.hopCheckButton.transform.SetParent(Child("hopCheck", c.gameObject).transform, false);
+            p.socialButton.transform.SetParent(Child("social", c.gameObject).transform, false);
+        } },
         { typeof(MenuController), c => ((MenuController)c).menuPanel = c.gameObject },
         { typeof(OptionsBoard), c => ((OptionsBoard)c).optionsCanvas = c.gameObject },
-        { typeof(CatPopup), c => { var p = (CatPopup)c; p.hopCheckButton.transform.SetParent(Child("hopCheck", c.gameObject).transform, false); p.socialButton.transform.SetParent(Child("social", c.gameObject).transform, false); } },
-        { typeof(EditorController), c => { var e = (EditorController)c; var f = new[] { e.editPager.usedPageFillerEdit, e.editPager.unusedPageFillerEdit }; f[1].scrollerCellType = ScrollerCellType.Skin; for (int i = 0; i < 16; i++) { if (i % 8 == 0) f[i / 8].transform.SetParent(Child("page", e.container.gameObject).transform, false); var cell = (ScrollerCell)Placeholder(typeof(ScrollerCell), "cell" + i % 8, f[i / 8].gameObject, 1, true); cell.transform.localPosition = new Vector3(1.25f * (i % 4) - 1.875f, i % 8 < 4 ? -0.5f : -1.5f, 0); f[i / 8].itemTransformList.Add(cell); } var n = c.gameObject.AddComponent<NestedScroller>(); n.editPager = e.editPager; n.pageFillerA = f[0]; n.pageFillerB = f[1]; e.trash.transform.localPosition = new Vector3(2f, -3.5f, -9); c.gameObject.AddComponent<CatScroller>().trash = e.trash.gameObject.AddComponent<Trash>(); } },
-        { typeof(ClosetPager), c => { var p = (ClosetPager)c; p.closetCanvas = c.gameObject; c.gameObject.AddComponent<Canvas>(); foreach (var f in new[] { p.pageFillerClosetA, p.pageFillerClosetB }) { f.transform.SetParent(Child("page", c.gameObject).transform, false); for (int i = 0; i < 12; i++) { var cell = (ScrollerCell)Placeholder(typeof(ScrollerCell), "cell" + i, f.gameObject, 1, true); cell.transform.localPosition = new Vector3(1.25f * (i % 4) - 1.875f, 2f - 1.25f * (i / 4), 0); f.itemTransformList.Add(cell); } } } },
-        { typeof(RelicsPager1), c => { var p = (RelicsPager1)c; p.relicsCanvas = c.gameObject; for (int i = 0; i < 8; i++) p.dynamicUIPrefabs.Add(Child("zoneUI" + i, p.dynamicUIContainer.gameObject)); foreach (var f in new[] { p.pageFillerRelicA, p.pageFillerRelicB }) { f.transform.SetParent(Child("page", c.gameObject).transform, false); for (int i = 0; i < 5; i++) { var r = Child("relic" + i, f.gameObject).AddComponent<SpriteRenderer>(); r.transform.localPosition = new Vector3(1.25f * (i % 4) - 1.875f, 2f - 1.25f * (i / 4), 0); f.itemTransformList.Add(r); } } } },
-        { typeof(UpgradeController), c => { var p = Child("pager", ((UpgradeController)c).container.gameObject, true); p.AddComponent<UnityEngine.UI.Image>(); p.AddComponent<UnityEngine.UI.ScrollRect>().content = (RectTransform)Child("pages", p, true).transform; Fill(p.AddComponent<UpgradePager>(), p, 1, true); } },
-        { typeof(UpgradePager), c => { var p = (UpgradePager)c; for (int i = 0; i < 4; i++) { var tab = Child("tab" + i, p.gameObject, true); p.pageButtonsGO.Add(((Component)Placeholder(typeof(UnityEngine.UI.Image), "pageButton", tab, 1, true)).gameObject); p.pageSelectionImages.Add(p.pageButtonsGO[i].GetComponent<UnityEngine.UI.Image>()); p.levelTextList.Add((UnityEngine.UI.Text)Placeholder(typeof(UnityEngine.UI.Text), "levelText", tab, 1, true)); p.locksList.Add(Child("lock", tab)); p.upgradePanelList.Add((UpgradePanel)Placeholder(typeof(UpgradePanel), "panel", Child("page" + i, p.GetComponent<UnityEngine.UI.ScrollRect>().content.gameObject, true), 1, true)); } } },
+        { typeof(QuestsBoard), c => ((QuestsBoard)c).questCanvas = c.gameObject.AddComponent<Canvas>() },
+        { typeof(EditorController), c => {
+            var e = (EditorController)c;
+            var fillers = new[] { e.editPager.usedPageFillerEdit, e.editPager.unusedPageFillerEdit };
+            fillers[1].scrollerCellType = ScrollerCellType.Skin;
+            foreach (var f in fillers)
+            {
+                f.transform.SetParent(Child("page", e.container.gameObject).transform, false);
+                for (int i = 0; i < 8; i++) f.itemTransformList.Add(Cell(f.gameObject, i, new Vector3(1.25f * (i % 4) - 1.875f, i < 4 ? -0.5f : -1.5f, 0)));
+            }
+            var n = c.gameObject.AddComponent<NestedScroller>();
+            n.editPager = e.editPager;
+            n.pageFillerA = fillers[0];
+            n.pageFillerB = fillers[1];
+            e.trash.transform.localPosition = new Vector3(2f, -3.5f, -9);
+            c.gameObject.AddComponent<CatScroller>().trash = e.trash.gameObject.AddComponent<Trash>();
+        } },
+        { typeof(ClosetPager), c => {
+            var p = (ClosetPager)c;
+            p.closetCanvas = c.gameObject;
+            c.gameObject.AddComponent<Canvas>();
+            foreach (var f in new[] { p.pageFillerClosetA, p.pageFillerClosetB })
+            {
+                f.transform.SetParent(Child("page", c.gameObject).transform, false);
+                for (int i = 0; i < 12; i++) f.itemTransformList.Add(Cell(f.gameObject, i, GridPosition(i)));
+            }
+        } },
+        { typeof(RelicsPager1), c => {
+            var p = (RelicsPager1)c;
+            p.relicsCanvas = c.gameObject;
+            for (int i = 0; i < 8; i++) p.dynamicUIPrefabs.Add(Child("zoneUI" + i, p.dynamicUIContainer.gameObject));
+            foreach (var f in new[] { p.pageFillerRelicA, p.pageFillerRelicB })
+            {
+                f.transform.SetParent(Child("page", c.gameObject).transform, false);
+                for (int i = 0; i < 5; i++)
+                {
+                    var r = Child("relic" + i, f.gameObject).AddComponent<SpriteRenderer>();
+                    r.transform.localPosition = GridPosition(i);
+                    f.itemTransformList.Add(r);
+                }
+            }
+        } },
+        { typeof(GachaController), c => {
+            var g = (GachaController)c;
+            g.pages = new[] { g.gachaPageA, g.gachaPageB };
+            var n = Child("moreGachasNumber", c.gameObject);
+            Fill(n.AddComponent<MoreGachasNumber>(), n, true);
+        } },
+        { typeof(MapController), c => {
+            var m = (MapController)c;
+            foreach (var z in m.zones) z.mapController = m;
+            // The zones' shapes: squares in two columns of four rows.
+            var shapes = new[] { m.zone0, m.zone1, m.zone2, m.zone3, m.zone4, m.zone5, m.zone6, m.zone7 };
+            for (int i = 0; i < 8; i++)
+                for (int j = 0; j < 4; j++)
+                    shapes[i][j].position = new Vector3(2.5f * (i % 2 - 1 + (j == 1 || j == 2 ? 1 : 0)), 5 - 2.5f * (i / 2 + (j < 2 ? 1 : 0)), 0);
+        } },
+        { typeof(UpgradeController), c => {
+            var p = Child("pager", ((UpgradeController)c).container.gameObject, true);
+            p.AddComponent<UnityEngine.UI.Image>();
+            p.AddComponent<UnityEngine.UI.ScrollRect>().content = (RectTransform)Child("pages", p, true).transform;
+            Fill(p.AddComponent<UpgradePager>(), p, true);
+        } },
+        { typeof(UpgradePager), c => {
+            var p = (UpgradePager)c;
+            for (int i = 0; i < 4; i++)
+            {
+                var tab = Child("tab" + i, p.gameObject, true);
+                p.pageButtonsGO.Add(((Component)Placeholder(typeof(UnityEngine.UI.Image), "pageButton", tab, true)).gameObject);
+                p.pageSelectionImages.Add(p.pageButtonsGO[i].GetComponent<UnityEngine.UI.Image>());
+                p.levelTextList.Add((UnityEngine.UI.Text)Placeholder(typeof(UnityEngine.UI.Text), "levelText", tab, true));
+                p.locksList.Add(Child("lock", tab));
+                var page = Child("page" + i, p.GetComponent<UnityEngine.UI.ScrollRect>().content.gameObject, true);
+                p.upgradePanelList.Add((UpgradePanel)Placeholder(typeof(UpgradePanel), "panel", page, true));
+            }
+        } },
     };
+
+    // A page's cell at a position; the pages' items in rows of four from the top left.
+    static ScrollerCell Cell(GameObject page, int i, Vector3 position)
+    {
+        var cell = (ScrollerCell)Placeholder(typeof(ScrollerCell), "cell" + i, page, true);
+        cell.transform.localPosition = position;
+        return cell;
+    }
+    static Vector3 GridPosition(int i) { return new Vector3(1.25f * (i % 4) - 1.875f, 2f - 1.25f * (i / 4), 0); }
 
     public static string DataDir = Path.Combine(AppContext.BaseDirectory, "Data");
     static Dictionary<string, ScriptableObject> assets;
@@ -88,10 +195,10 @@ public static class Scenes
         var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
         camera.transform.position = new Vector3(0, 0, -10);
         var curtain = new GameObject("Curtain").AddComponent<Curtain>();
-        Fill(curtain, curtain.gameObject, 0, false);
+        Fill(curtain, curtain.gameObject, false);
         var entry = new GameObject("InitEntry").AddComponent<InitEntry>();
         entry.curtain = curtain;
-        Fill(entry, entry.gameObject, 0, false);
+        Fill(entry, entry.gameObject, false);
     }
 
     static void BuildMain()
@@ -109,7 +216,7 @@ public static class Scenes
             text.index = "interface";
             text.id = i;
         }
-        foreach (var c in sceneObjects.Values.ToArray()) Fill(c, c.gameObject, 0, false);
+        foreach (var c in sceneObjects.Values.ToArray()) Fill(c, c.gameObject, false);
     }
 
     static GameObject Prefab(string path)
@@ -121,22 +228,22 @@ public static class Scenes
         if (!resourceFolders.TryGetValue(parts[0], out type)) type = game.GetType(parts[parts.Length - 1]);
         prefabs[path] = prefab = new GameObject(parts[parts.Length - 1]);
         EngineLoop.MakePrefab(prefab);
-        Fill(prefab.AddComponent(type), prefab, 0, true);
+        Fill(prefab.AddComponent(type), prefab, true);
         return prefab;
     }
 
     // Every serialized field still null gets a blank placeholder of its type.
     static readonly List<Type> filling = new List<Type>();
-    static void Fill(Component c, GameObject owner, int depth, bool inPrefab)
+    static void Fill(Component c, GameObject owner, bool inPrefab)
     {
         filling.Add(c.GetType());
-        try { FillFields(c, owner, depth, inPrefab); }
+        try { FillFields(c, owner, inPrefab); }
         finally { filling.RemoveAt(filling.Count - 1); }
         Action<Component> a;
         if (arrange.TryGetValue(c.GetType(), out a)) a(c);
     }
 
-    static void FillFields(Component c, GameObject owner, int depth, bool inPrefab)
+    static void FillFields(Component c, GameObject owner, bool inPrefab)
     {
         for (var t = c.GetType(); t != null && t.Assembly == game; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -148,26 +255,26 @@ public static class Scenes
                 string key = t.Name + "." + f.Name;
                 var current = f.GetValue(c) as Array;
                 if (f.FieldType.IsArray && (current == null || arrayLengths.ContainsKey(key) || current.Length > 0 && current.GetValue(0) == null))
-                    f.SetValue(c, Array(f.FieldType.GetElementType(), key, current, owner, depth, inPrefab));
+                    f.SetValue(c, Array(f.FieldType.GetElementType(), key, current, owner, inPrefab));
                 else if (f.GetValue(c) == null)
                 {
-                    var value = Placeholder(f.FieldType, f.Name, owner, depth, inPrefab);
+                    var value = Placeholder(f.FieldType, f.Name, owner, inPrefab);
                     if (value != null) f.SetValue(c, value);
                 }
             }
     }
 
-    static Array Array(Type element, string key, Array current, GameObject owner, int depth, bool inPrefab)
+    static Array Array(Type element, string key, Array current, GameObject owner, bool inPrefab)
     {
         int length;
         if (!arrayLengths.TryGetValue(key, out length)) length = current != null ? current.Length : DefaultLength;
         if (typeof(ScriptableObject).IsAssignableFrom(element)) length = 0;
         var array = System.Array.CreateInstance(element, length);
-        for (int i = 0; i < length; i++) array.SetValue(Placeholder(element, key + i, owner, depth, inPrefab), i);
+        for (int i = 0; i < length; i++) array.SetValue(Placeholder(element, key + i, owner, inPrefab), i);
         return array;
     }
 
-    static object Placeholder(Type type, string name, GameObject owner, int depth, bool inPrefab)
+    static object Placeholder(Type type, string name, GameObject owner, bool inPrefab)
     {
         if (type == typeof(GameObject))
         {
@@ -186,7 +293,7 @@ public static class Scenes
             if (type.IsAbstract || type == typeof(Cat) || type == typeof(Skin) || filling.Contains(type)) return null;
             var child = Child(name, owner, typeof(UnityEngine.UI.Graphic).IsAssignableFrom(type));
             var c = child.AddComponent(type);
-            if (type.Assembly == game) Fill(c, child, depth + 1, inPrefab);
+            if (type.Assembly == game) Fill(c, child, inPrefab);
             return c;
         }
         if (type == typeof(Sprite) || type == typeof(Material) || type == typeof(Font) || type == typeof(Mesh) || type == typeof(Texture))
@@ -240,7 +347,7 @@ public static class Scenes
                 int length;
                 if (!arrayLengths.TryGetValue(target.GetType().Name + "." + f.Name, out length)) length = 0;
                 var array = System.Array.CreateInstance(f.FieldType.GetElementType(), length);
-                for (int i = 0; i < length; i++) array.SetValue(Placeholder(f.FieldType.GetElementType(), f.Name, null, 0, true), i);
+                for (int i = 0; i < length; i++) array.SetValue(Placeholder(f.FieldType.GetElementType(), f.Name, null, true), i);
                 f.SetValue(target, array);
             }
     }
