@@ -26,14 +26,14 @@ public static class Game
         Until(() => Director.initialized && UIController.uiState != UIState.PreGame, 20);
     }
 
-    /// <summary>A launch with these save values (JSON members) and cloud store, run to the main screen.</summary>
+    /// <summary>A launch with these save values (JSON members) and cloud store, run past the intro.</summary>
     public static void Play(string prefs, string cloud = null)
     {
         var save = Temp();
         File.WriteAllText(Path.Combine(save, "playerprefs.json"), "{" + prefs + "}");
         if (cloud != null) File.WriteAllText(Path.Combine(save, "cloud.json"), cloud);
         Boot(save, cloud == null ? null : Path.Combine(save, "cloud.json"));
-        Until(() => UIController.uiState == UIState.Main, 10);
+        Until(() => UIController.uiState != UIState.IntroFX, 10);
     }
 
     public static string Temp()

@@ -110,4 +110,30 @@ public class StoreTests
         Game.Run("gui Clear", "gui Start All", "wait 3");
         Assert.Contains("(button) Internet access\n  (button) A Failed", Host.Screen());
     }
+
+    [Fact]
+    public void SharingANewCatPaysOneShellOnce()
+    {
+        Boot();
+        PopupPool.Instance.ReusePopup<CatPopup>().PrepareForCat(GeneralStats.idCats[1], true, false);
+        Game.Run("click CatPopup.Share");
+        Assert.Equal(2, GeneralStats.hardCoins.content);
+        Game.Run("click CatPopup.Share");
+        Assert.Equal(2, GeneralStats.hardCoins.content);
+    }
+
+    [Fact]
+    public void TheSeasonPopupShowsThisMonthsSkinsOnceAMonthFromLevelSeven()
+    {
+        Boot(", \"level/currentLevel\": 5");
+        Game.Wait(1);
+        Assert.Null(Host.Live(typeof(SeasonPopup)));
+        Boot(", \"level/currentLevel\": 6");
+        Game.Wait(1);
+        var month = Localization.GetText("months", System.DateTime.Now.Month - 1);
+        Assert.Equal("Available only in " + month + ".", ((SeasonPopup)Host.Live(typeof(SeasonPopup))).titleText.text);
+        Game.Boot(Game.SaveDir, Game.CloudFile);
+        Game.Wait(1);
+        Assert.Null(Host.Live(typeof(SeasonPopup)));
+    }
 }
