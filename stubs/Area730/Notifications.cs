@@ -31,6 +31,7 @@ namespace Area730.Notifications
         public long[] vibratePattern;
         public int defaults;
         internal Notification Copy() { return (Notification)MemberwiseClone(); }
+        public override string ToString() { return title + ": " + body + " (in " + delay + ")"; }
     }
 
     public class NotificationBuilder

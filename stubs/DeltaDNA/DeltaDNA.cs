@@ -35,6 +35,7 @@ namespace DeltaDNA
         public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public GameEvent(string name) { Name = name; }
         public GameEvent AddParam(string key, object value) { parameters[key] = value; return this; }
+        public override string ToString() { return Name; }
     }
 
     /// <summary>A product (items, virtual and real currency) given as an event parameter.</summary>
