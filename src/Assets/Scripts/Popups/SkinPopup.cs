@@ -90,21 +90,7 @@ public class SkinPopup : Popup {
         cat.transform.localScale = Vector3.one;
         cat.transform.localPosition = Vector3.zero;
 
-        if (newSkin || forceConfetti) {
-            confeti.gameObject.SetActive(true);
-            if (!avoidSfx) {
-                MelvovexAudio.WEvent("open_gacha");
-                MelvovexAudio.WEvent("open_gacha_wee");
-                MelvovexAudio.WEvent("open_gacha_new");
-            }
-        } else {
-            if (!avoidSfx) {
-                MelvovexAudio.WEvent("open_gacha_repeat");
-            }
-            if (confeti.gameObject.activeSelf) {
-                confeti.gameObject.SetActive(false);
-            }
-        }
+        Celebrate(confeti, newSkin || forceConfetti, avoidSfx);
         if (closetButton.activeSelf != _closetButtonActive) {
             closetButton.SetActive(_closetButtonActive);
         }

@@ -47,21 +47,7 @@ public class RelicPopup : Popup {
         relicRend.sprite = _meta.sprite;
         relicRend.color = Color.white;
 
-        if (newRelic || forceConfetti) {
-            confeti.gameObject.SetActive(true);
-            if (!avoidSfx) {
-                MelvovexAudio.WEvent("open_gacha");
-                MelvovexAudio.WEvent("open_gacha_wee");
-                MelvovexAudio.WEvent("open_gacha_new");
-            }
-        } else {
-            if (!avoidSfx) {
-                MelvovexAudio.WEvent("open_gacha_repeat");
-            }
-            if (confeti.gameObject.activeSelf) {
-                confeti.gameObject.SetActive(false);
-            }
-        }
+        Celebrate(confeti, newRelic || forceConfetti, avoidSfx);
         if (collectionButton.activeSelf != _collectionButtonActive) {
             collectionButton.SetActive(_collectionButtonActive);
         }

@@ -12,6 +12,25 @@ public class Popup : Interface
         closeCooldown = UIController.outsideCooldownTime;
     }
 
+    // A new reward (or a forced one) gets the confetti and the gacha fanfare; a repeated one the repeat sound.
+    protected void Celebrate(ParticleSystem _confeti, bool _celebrate, bool _avoidSfx)
+    {
+        _confeti.gameObject.SetActive(_celebrate);
+        if (!_avoidSfx)
+        {
+            if (_celebrate)
+            {
+                MelvovexAudio.WEvent("open_gacha");
+                MelvovexAudio.WEvent("open_gacha_wee");
+                MelvovexAudio.WEvent("open_gacha_new");
+            }
+            else
+            {
+                MelvovexAudio.WEvent("open_gacha_repeat");
+            }
+        }
+    }
+
     public virtual void Update()
     {
         if (closeCooldown > 0)
