@@ -86,6 +86,11 @@ public static class Host
                 case "drag": return Drag(words[1], F(words[2]), F(words[3]), words.Length > 5 ? new Vector2(F(words[4]), F(words[5])) : new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f));
                 case "back": Input.KeyUp("escape"); waitUntil = Time.time + FrameTime / 2; return "";
                 case "focus": EngineLoop.ApplicationFocus(bool.Parse(words[1])); return "";
+                case "type":
+                    var field = (UnityEngine.UI.InputField)Live(typeof(UnityEngine.UI.InputField));
+                    if (field == null) return "no live InputField\n";
+                    field.text = string.Concat(line.TrimStart().Skip(5));
+                    return "";
                 case "gui": GUI.press = line.Trim().Substring(3).Trim(); return "";
                 case "wait": waitUntil = Time.time + F(words[1]); return "";
                 case "show": return words.Length > 1 ? Show(words[1]) : Screen();
@@ -117,12 +122,14 @@ public static class Host
         return null;
     }
 
-    // What a scene button does: calls a public method on the live component of that type.
+    // What a scene button does: calls a public method on the live component of that type, or presses its Button field
+    // (the listeners that the game adds in code).
     static string Click(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
         var type = GameType(target.Substring(0, dot));
-        var method = type.GetMethods().First(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == args.Length);
+        var method = type.GetMethods().FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == args.Length);
+        if (method == null && type.GetField(target.Substring(dot + 1))?.GetValue(Live(type)) is UnityEngine.UI.Button button) { button.onClick.Invoke(); return ""; }
         object instance = null;
         if (!method.IsStatic && (instance = Live(type)) == null) return "no live " + type.Name + "\n";
         var ps = method.GetParameters();

@@ -111,23 +111,21 @@ public class MenuTests
     {
         Boot("", "{\"codes\": {\"SAILOR\": {\"coins\": 500, \"hard\": 5}}}");
         Game.Run("click UIController.ShowMenu", "click MenuController.ShowGiftsMenu");
-        Code.instance.field.text = "nope";
-        Game.Run("click Code.Continue");
+        Game.Run("type", "click Code.Continue");
         Assert.Equal("This code is not valid.", Code.instance.message.text);
-        Code.instance.field.text = " sailor ";
-        Game.Run("click Code.Continue");
+        Game.Run("type nope", "click Code.Continue");
+        Assert.Equal("This code is not valid.", Code.instance.message.text);
+        Game.Run("type  sailor ", "click Code.Continue");
         Assert.Equal(600, GeneralStats.coins.content);
         Assert.Equal(6, GeneralStats.hardCoins.content);
         Assert.Null(Host.Live(typeof(Code)));
         Assert.Contains("[numberText] 500", Host.Screen());
 
         Game.Run("click FishingPopup.NiceButton", "click FishingPopup.NiceButton", "click UIController.ShowMenu", "click MenuController.ShowGiftsMenu");
-        Code.instance.field.text = "SAILOR";
-        Game.Run("click Code.Continue");
+        Game.Run("type SAILOR", "click Code.Continue");
         Assert.Equal("This code has already been used.", Code.instance.message.text);
         Application.internetReachability = NetworkReachability.NotReachable;
-        Code.instance.field.text = "OTHER";
-        Game.Run("click Code.Continue");
+        Game.Run("type OTHER", "click Code.Continue");
         Assert.Equal("No connection. Try again later.", Code.instance.message.text);
         Assert.Equal(600, GeneralStats.coins.content);
     }
