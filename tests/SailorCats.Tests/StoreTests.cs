@@ -76,8 +76,7 @@ public class StoreTests
     public void FollowingALinkUnlocksItsSkinOnlyAfterLeavingAndComingBack()
     {
         Boot();
-        Game.Run("click UIController.ShowMenu", "click MenuController.ShowOptionsMenu", "click OptionsBoard.OptionsLikeFacebook");
-        ((CatPopup)Host.Live(typeof(CatPopup))).socialButton.onClick.Invoke();
+        Game.Run("click UIController.ShowMenu", "click MenuController.ShowOptionsMenu", "click OptionsBoard.OptionsLikeFacebook", "click CatPopup.socialButton");
         Assert.Equal("https://www.facebook.com/SailorCatsGame", Application.openedURLs.Last());
         EngineLoop.ApplicationFocus(true);
         Assert.Equal(0, GeneralStats.idSkins[170].state.content);
@@ -100,8 +99,10 @@ public class StoreTests
     public void TheDiagnosticsOverlayChecksTheServicesAndReportsPassedOrFailed()
     {
         Boot();
-        Testling.active = 0;
-        Game.Run("gui ", "gui Start All", "wait 3");
+        Game.Run("click UIController.ShowMenu", "click MenuController.ShowOptionsMenu");
+        for (int i = 0; i < 9; i++) Game.Run("click OptionsBoard.VersionButton");
+        Assert.DoesNotContain("(button)", Host.Screen()); // nine presses leave it closed
+        Game.Run("click OptionsBoard.VersionButton", "back", "back", "gui ", "gui Start All", "wait 3");
         var screen = Host.Screen();
         foreach (var check in new[] { "Internet access", "Octahedron / " + Octahedron.id.content, "IronSource Video" })
             Assert.Contains("(button) " + check + "\n  (button) A Passed", screen);

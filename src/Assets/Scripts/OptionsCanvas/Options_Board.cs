@@ -329,6 +329,10 @@ public class OptionsBoard : Interface {
     public void FillVersionText() {
         versionText.text = Options.ApplicationVersion();
     }
+    // Version label: the tenth press opens the diagnostics overlay
+    public void VersionButton() {
+        Testling.active--;
+    }
     public void FillIDText() {
         idText.text = Options.ControlString();
     }
