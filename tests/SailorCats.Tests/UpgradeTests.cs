@@ -61,6 +61,23 @@ public class UpgradeTests
     }
 
     [Fact]
+    public void TravellingAwayFromAnUpgradingBoatTakesItsPanelDownAndTravellingBackPutsItUp()
+    {
+        Game.Play("\"tutorialPhase\": -1, \"level/currentLevel\": 2, \"world/Island/state\": 1, \"wood\": 1000, \"coins\": 1000");
+        OpenAndBuy();
+        Game.Run("click UIController.MapButton", "wait 1", "click MapController.ChangeZoneButton 1", "wait 5");
+        Assert.Equal("IslandBoat_0(Clone)", GameControl.instance.boat.name);
+        Assert.Equal(0, UI.upgradingPanel.alpha);
+        Assert.False(UI.openButton.activeSelf);
+        Assert.False(GameControl.instance.craftSmoke.smoke.activeSelf);
+
+        Game.Run("click UIController.MapButton", "wait 1", "click MapController.ChangeZoneButton 0", "wait 1");
+        Assert.Equal(1, UI.upgradingPanel.alpha);
+        Assert.True(GameControl.instance.craftSmoke.smoke.activeSelf);
+        Assert.Equal(0, Debug.exceptions);
+    }
+
+    [Fact]
     public void AnUnaffordableUpgradeIsNotBoughtACancelRefundsItAndShellsFinishItAtOnce()
     {
         Boot(199, 80, 1);

@@ -368,7 +368,7 @@ public class GameControl : MonoBehaviour
 
             ChangeBoat(bMeta, bMeta.equipedState.content);
 
-            if (UIController.instance != null && UIController.uiState == UIState.Menu) {
+            if (UIController.instance != null && UIController.uiState != UIState.PreGame) {
                 bool upgrading = IsUpgrading();
 
                 UIController.instance.UpgradeActive(upgrading, false);
