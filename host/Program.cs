@@ -179,13 +179,13 @@ public static class Host
         return sb.ToString();
     }
 
-    // A text under a faded-out canvas group is not on screen.
+    // A text under a faded-out canvas group is not on screen (below one step of the screen's 8-bit colour).
     static bool Visible(Transform t)
     {
         for (; t != null; t = t.parent)
         {
             var group = t.GetComponent<CanvasGroup>();
-            if (group != null && group.alpha <= 0) return false;
+            if (group != null && group.alpha < 1f / 255) return false;
         }
         return true;
     }

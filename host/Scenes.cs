@@ -66,11 +66,10 @@ public static class Scenes
         } },
         { typeof(BottleSlots), c => {
             var b = (BottleSlots)c;
-            foreach (var t in new Component[] { b.popupTimeText, b.popupBuyText, b.popupUnlockPrice, b.popupText, b.popupTitle, b.popupItem,
+            Under(b.popup.transform, b.popupTimeText, b.popupBuyText, b.popupUnlockPrice, b.popupText, b.popupTitle, b.popupItem,
                 b.popupTimeBar, b.popupBackground, b.popupTimeGO.transform, b.popupTimeBarGO.transform, b.popupCloseButton.transform,
                 b.popupCoinsCurrency.transform, b.popupShellsCurrency.transform, b.throwButton.transform, b.popupBuyNowButton.transform,
-                b.popupUnlockNowButton.transform })
-                t.transform.SetParent(b.popup.transform, false);
+                b.popupUnlockNowButton.transform);
             for (int i = 0; i < 3; i++)
             {
                 b.timeText[i].transform.SetParent(b.timeGO[i].transform, false);
@@ -84,7 +83,23 @@ public static class Scenes
             p.socialButton.transform.SetParent(Child("social", c.gameObject).transform, false);
         } },
         { typeof(MenuController), c => ((MenuController)c).menuPanel = c.gameObject },
-        { typeof(OptionsBoard), c => ((OptionsBoard)c).optionsCanvas = c.gameObject },
+        { typeof(OptionsBoard), c => {
+            var o = (OptionsBoard)c;
+            o.optionsCanvas = c.gameObject;
+            o.languageSelectedLocalizedText.gameObject.AddComponent<UnityEngine.UI.Text>();
+            o.languageSelectedLocalizedText.index = "languages";
+            o.languageSelectedLocalizedText.id = 0;
+        } },
+        // Texts that a canvas group fades out are under it.
+        { typeof(UIController), c => {
+            var u = (UIController)c;
+            Under(u.upgradingPanel.transform, u.upgradeTimeLeft, u.upgradeNowText);
+            Under(u.popup.transform, u.popupTimeLeft);
+        } },
+        { typeof(QuestNotification), c => {
+            var q = (QuestNotification)c;
+            Under(q.canvasGroup.transform, q.descriptionText, q.quantityText, q.completeIcon.transform);
+        } },
         { typeof(QuestsBoard), c => ((QuestsBoard)c).questCanvas = c.gameObject.AddComponent<Canvas>() },
         { typeof(EditorController), c => {
             var e = (EditorController)c;
@@ -163,6 +178,11 @@ public static class Scenes
         } },
     };
 
+    static void Under(Transform parent, params Component[] children)
+    {
+        foreach (var c in children) c.transform.SetParent(parent, false);
+    }
+
     // A page's cell at a position; the pages' items in rows of four from the top left.
     static ScrollerCell Cell(GameObject page, int i, Vector3 position)
     {
@@ -217,6 +237,9 @@ public static class Scenes
             text.id = i;
         }
         foreach (var c in sceneObjects.Values.ToArray()) Fill(c, c.gameObject, false);
+        // Close, Cancel, Upgrade now, Time left: on the upgrade panel.
+        var panel = ((UIController)sceneObjects[typeof(UIController)]).upgradingPanel.transform;
+        while (hud.transform.childCount > 8) hud.transform.GetChild(8).SetParent(panel, false);
     }
 
     static GameObject Prefab(string path)

@@ -76,7 +76,10 @@ public class MenuTests
     public void TheLanguageArrowsSwitchEveryTextToSpanishAndBackAndTheChoiceIsKept()
     {
         Boot();
-        Game.Run("click UIController.ShowMenu", "click MenuController.ShowOptionsMenu", "click OptionsBoard.LerpToNextLanguage");
+        Game.Run("click UIController.ShowMenu", "click MenuController.ShowOptionsMenu");
+        Assert.Contains("[languageSelectedLocalizedText] English", Host.Screen());
+        Game.Run("click OptionsBoard.LerpToNextLanguage");
+        Assert.Contains("[languageSelectedLocalizedText] Español", Host.Screen());
         Assert.Contains("[label0] Jugar", Host.Screen());
         Assert.Equal(1, OptionsBoard.instance.languageSelectedLocalizedText.id);
         Game.Boot(Game.SaveDir, Game.CloudFile);

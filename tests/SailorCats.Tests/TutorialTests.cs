@@ -38,6 +38,7 @@ public class TutorialTests
         Assert.Contains("Tap the water to cast your line!", Host.Screen());
         Fish();
         Assert.Equal(6, Phase);
+        Assert.DoesNotContain("[descriptionText]", Host.Screen()); // the hint faded out
         Step(7, "click BottleSlots.OpenNowNormalPopup", "wait 6", "tap 540 960", "wait 1");
         Assert.Equal(0, GeneralStats.hardCoins.content);
         Step(8, "click SkinPopup.Close");

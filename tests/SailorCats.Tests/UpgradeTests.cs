@@ -28,6 +28,7 @@ public class UpgradeTests
     public void ABoughtUpgradeCountsDownSurvivesARestartAndOpensIntoTheNextBoat()
     {
         Boot(1000, 1000, 0);
+        Assert.DoesNotContain("Time left", Host.Screen());
         var panel = OpenAndBuy();
         Assert.Equal(1, UpgradePager.instance.currentPage);
         Assert.Equal(new[] { "200", "80", "0", "10s" }, new[] { panel.woodText.text, panel.coinText.text, panel.hardText.text, panel.timeText.text });
@@ -38,6 +39,8 @@ public class UpgradeTests
         Assert.True(UpgradeController.instance == null);
         Assert.True(GameControl.instance.craftSmoke.smoke.activeSelf);
         Assert.Equal(1, UI.upgradingPanel.alpha);
+        Assert.Contains("[label11] Time left", Host.Screen());
+        Assert.Contains("[upgradeTimeLeft] " + UI.upgradeTimeLeft.text, Host.Screen());
         Assert.EndsWith("s", UI.upgradeTimeLeft.text);
         Assert.False(UI.openButton.activeSelf);
 
@@ -57,6 +60,7 @@ public class UpgradeTests
         Assert.All(GameControl.instance.boat.slots, s => Assert.NotNull(s.cat));
         Assert.False(GameControl.instance.craftSmoke.smoke.activeSelf);
         Assert.Equal(0, UI.upgradingPanel.alpha);
+        Assert.DoesNotContain("Ready!", Host.Screen());
         Assert.Equal(0, Debug.exceptions);
     }
 
