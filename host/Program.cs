@@ -128,8 +128,9 @@ public static class Host
     {
         int dot = target.LastIndexOf('.');
         var type = GameType(target.Substring(0, dot));
-        var method = type.GetMethods().FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == args.Length);
-        if (method == null && type.GetField(target.Substring(dot + 1))?.GetValue(Live(type)) is UnityEngine.UI.Button button) { button.onClick.Invoke(); return ""; }
+        string name = target.Substring(dot + 1);
+        var method = type.GetMethods().FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
+        if (method == null && type.GetField(name)?.GetValue(Live(type)) is UnityEngine.UI.Button button) { button.onClick.Invoke(); return ""; }
         object instance = null;
         if (!method.IsStatic && (instance = Live(type)) == null) return "no live " + type.Name + "\n";
         var ps = method.GetParameters();

@@ -90,7 +90,7 @@ public static class Scenes
             o.languageSelectedLocalizedText.index = "languages";
             o.languageSelectedLocalizedText.id = 0;
         } },
-        // Texts that a canvas group fades out are under it.
+        // Texts under what hides them: the upgrade panel's canvas group, the cancel popup, the banner's canvas group.
         { typeof(UIController), c => {
             var u = (UIController)c;
             Under(u.upgradingPanel.transform, u.upgradeTimeLeft, u.upgradeNowText);
