@@ -131,6 +131,7 @@ public static class Host
         string name = target.Substring(dot + 1);
         var method = type.GetMethods().FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
         if (method == null && type.GetField(name)?.GetValue(Live(type)) is UnityEngine.UI.Button button) { button.onClick.Invoke(); return ""; }
+        if (method == null) return "no method " + name + " with " + args.Length + " arguments nor button " + name + " on " + type.Name + "\n";
         object instance = null;
         if (!method.IsStatic && (instance = Live(type)) == null) return "no live " + type.Name + "\n";
         var ps = method.GetParameters();

@@ -1,7 +1,7 @@
 // Stand-in for Firebase Realtime Database (Firebase.Database), not Firebase's code: a small working replacement for the
 // game's cloud database. The tree is JSON kept in one file on this machine (FirebaseDatabase.path; the host's --cloud FILE),
 // read and updated by path; every call completes at once. Values come back as Firebase gives them: objects as
-// Dictionary<string, object>, whole numbers as long, other numbers as double, and string, bool.
+// Dictionary<string, object>, whole numbers as long, other numbers as double, and string, bool; an empty tree or object as null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +22,7 @@ namespace Firebase.Database
         {
             if (!File.Exists(path)) return new Dictionary<string, object>();
             using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
-                return (Dictionary<string, object>)FromJson(doc.RootElement);
+                return (Dictionary<string, object>)FromJson(doc.RootElement) ?? new Dictionary<string, object>();
         }
 
         internal static void Write(Dictionary<string, object> tree)
@@ -77,7 +77,7 @@ namespace Firebase.Database
                     var d = node as Dictionary<string, object>;
                     node = d != null && d.ContainsKey(k) ? d[k] : null;
                 }
-                return Task.FromResult(new DataSnapshot(node));
+                return Task.FromResult(new DataSnapshot(node is Dictionary<string, object> o && o.Count == 0 ? null : node));
             }
             catch (Exception e) { return Task.FromException<DataSnapshot>(e); }
         }

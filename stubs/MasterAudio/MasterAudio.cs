@@ -12,7 +12,7 @@ namespace DarkTonic.MasterAudio
         public static readonly Dictionary<string, float> busVolumes = new Dictionary<string, float>();
         public static float PlaylistMasterVolume { get; set; } = 1f;
 
-        public static void PlaySound(string sType) { played.Add(sType); }
+        public static void PlaySound(string sType, float volume = 1f, float pitch = 1f, float delay = 0f) { played.Add(sType); }
         public static void FireCustomEvent(string customEventName, Transform originObject) { played.Add(customEventName); }
         public static void SetBusVolumeByName(string busName, float newVolume) { busVolumes[busName] = newVolume; }
     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -111,5 +112,35 @@ public class BottleTests
         Slots.BottleFished(0, 0, 900);
         Assert.Equal(BottleSlots.State.TimeLeftPopup, Slots.state);
         Assert.InRange(Slots.TimeLeftSlot(1), 890, 900);
+    }
+
+    [Fact]
+    public void InTheTutorialsSkinPhaseABottleGivesOneCopyOfANewSkin()
+    {
+        Game.Play("\"tutorialPhase\": 14, \"firstInit\": 1");
+        Slots.BottleFished(0, 0, 360);
+        Game.Run("back");
+        Age(0, 400);
+        Game.Run("wait 1", "click BottleSlots.SlotButton 0");
+        Pick();
+        Assert.True(SkinPopup.instance.gameObject.activeSelf);
+        Assert.Equal(new[] { -1 }, GeneralStats.idSkins.Values.Select(s => s.state.content).Where(c => c != 0));
+    }
+
+    [Fact]
+    public void TheFirstSixFishedSkinsAreAllDifferentAndTheLastSkinComesAgainWhenNoOtherIsLeft()
+    {
+        Boot();
+        var hats = GeneralStats.idSkins.Values.Where(s => s.collection == MetaCategory.Collection.Hats).Select(s => s.index).ToArray();
+        for (int i = 0; i < 5; i++) GeneralStats.firstFishedSkins.prefs[i].SetValue(hats[i + 1]);
+        Random.InitState(1);
+        for (int i = 0; i < 20; i++)
+            Assert.DoesNotContain(GeneralStats.GetLockedSkinFromCollection(MetaCategory.Collection.Hats, true).index, hats.Skip(1).Take(5));
+
+        var kigurumis = GeneralStats.idSkins.Values.Where(s => s.collection == MetaCategory.Collection.Kigurumis).ToArray();
+        foreach (var k in kigurumis) k.state.SetValue(4);
+        kigurumis[0].state.SetValue(1);
+        GeneralStats.lastSkinId.SetValue(kigurumis[0].index);
+        Assert.Same(kigurumis[0], GeneralStats.GetLockedSkinFromCollection(MetaCategory.Collection.Kigurumis));
     }
 }

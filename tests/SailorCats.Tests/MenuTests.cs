@@ -86,13 +86,20 @@ public class MenuTests
         Assert.Contains("[label0] Jugar", Host.Screen());
         Game.Run("click UIController.ShowMenu", "click MenuController.ShowOptionsMenu", "click OptionsBoard.LerpToPreviousLanguage");
         Assert.Contains("[label0] Play", Host.Screen());
+        var capitalized = new GameObject().AddComponent<UnityEngine.UI.Text>().gameObject.AddComponent<LocalizedText>();
+        capitalized.index = "languages";
+        capitalized.id = 0;
+        capitalized.capitalized = true;
+        capitalized.Refresh();
+        Assert.Equal("<size=130>E</size>nglish", capitalized.text.text);
     }
 
     [Fact]
     public void RemindersAreScheduledForTheQuestResetCrewSlotsBottlesAndTheBoatUnderConstructionAndNoneWhenOff()
     {
-        Boot();
+        Boot(", \"level/currentLevel\": 2, \"world/Island/state\": 1");
         long now = GeneralStats.NowSeconds();
+        GeneralStats.zoneMetas[1].boats[0].upgradeStart.SetValue(now);
         var boat = GeneralStats.zoneMetas[0].boats[0];
         boat.slots[1].timerStartPref.SetValue(now);
         boat.slots[1].timerLeftPref.SetValue(3600);
@@ -100,7 +107,7 @@ public class MenuTests
         boat.upgradeStart.SetValue(now);
         BottleSlots.instance.BottleFished(0, 0, 3600);
         GameControl.instance.DoNotifications();
-        Assert.Equal(new[] { 10, 50, 80 }, Scheduled().Where(id => id != 5));
+        Assert.Equal(new[] { 10, 50, 80, 81 }, Scheduled().Where(id => id != 5));
         if (System.DateTime.Now.Minute < 59) Assert.Contains(5, Scheduled()); // the quest reset at 12:00 and 24:00
         Assert.Equal(Localization.GetText("notifications", 6), AndroidNotifications.scheduled.Last().title);
 

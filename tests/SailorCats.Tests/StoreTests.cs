@@ -42,6 +42,8 @@ public class StoreTests
         Assert.Equal(5, GeneralStats.hardCoins.content);
         Assert.Equal(1100, GeneralStats.coins.content);
         Assert.Equal(1, Trades());
+        var trade = DDNA.Instance.events.Last().parameters;
+        Assert.Equal(new object[] { 1100, 5, 175 }, new[] { trade["currentCoins"], trade["currentHard"], trade["currentWood"] });
         Assert.Equal(Color.red, StoreBoard.instance.hardExchangePriceText.color);
         Game.Run("click StoreBoard.ExchangeHard", "click StoreBoard.ExchangeWood");
         Assert.Equal(5, GeneralStats.hardCoins.content);
@@ -51,6 +53,15 @@ public class StoreTests
         Game.Run("back");
         Assert.Equal(1, closed);
         Assert.Equal(UIState.Main, UIController.uiState);
+    }
+
+    [Fact]
+    public void ANewSessionReportsTheLastSessionsAdsAndWood()
+    {
+        Boot(", \"analytics_totalSessions\": 1, \"analytics_session_ads\": 2, \"analytics_session_wood\": 40");
+        var session = DDNA.Instance.events.Single(e => e.Name == "session").parameters;
+        Assert.Equal(2, session["sessionAds"]);
+        Assert.Equal(40, session["sessionWood"]);
     }
 
     [Fact]
@@ -90,6 +101,12 @@ public class StoreTests
 
         PopupPool.Instance.ReusePopup<SocialCatPopup>().PrepareForHappyHop();
         Game.Run("click SocialCatPopup.Install");
+        LeaveAndReturn();
+        Assert.NotEqual(0, GeneralStats.idSkins[73].state.content);
+        Assert.Equal(6, GeneralStats.hardCoins.content);
+
+        Game.Play("\"tutorialPhase\": 12, \"firstInit\": 1");
+        Game.Run("click SocialManager.UrlClick hop");
         LeaveAndReturn();
         Assert.NotEqual(0, GeneralStats.idSkins[73].state.content);
         Assert.Equal(6, GeneralStats.hardCoins.content);

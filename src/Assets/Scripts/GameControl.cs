@@ -210,6 +210,8 @@ public class GameControl : MonoBehaviour
 
                 UIController.instance.queue.Add(onEnd2);
 
+            } else {
+                GeneralStats.AddHard(5);
             }
             
         }

@@ -60,7 +60,7 @@ public static class Octahedron
 		{
 			return false;
 		}
-		var cloud = (Dictionary<string, object>)read.Result.Value;
+		var cloud = (Dictionary<string, object>)read.Result.Value ?? new Dictionary<string, object>();
 		string cloudId = cloud.ContainsKey("id") ? (string)cloud["id"] : null;
 		bool join = cloudId != null && cloudId != id.content;
 

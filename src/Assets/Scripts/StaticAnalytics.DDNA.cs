@@ -224,7 +224,7 @@ public static class StaticAnalytics
 
 	public static void EnterGacha(int _hardPrice)
 	{
-		StaticAnalytics_DDNA.ResetQuests(_hardPrice);
+		EnteredGachas();
 	}
 	
 	public static void BoughtBottle(RelicMeta.Zone _zone, int _secondsLeft, int _price)
@@ -285,6 +285,10 @@ public static class StaticAnalytics
 				return "exchange_coins";
 			case TransactionType.PurchaseHard:
 				return "pruchase";
+			case TransactionType.BuyBottle:
+				return "buy_bottle";
+			case TransactionType.BuySlot:
+				return "buy_slot";
 		}
 
 		return "unknown";

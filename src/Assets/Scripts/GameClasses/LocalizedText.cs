@@ -68,7 +68,7 @@ public class LocalizedText : MonoBehaviour
                 string textable = string.Empty;
                 if(capitalized)
                 {
-                    textable = Localization.GetCapitalized(id, capitalizedSize, capitalizedSP);
+                    textable = Localization.GetCapitalized(id, capitalizedSize, capitalizedSP, index);
                 }else
                     textable = Localization.GetText(index, id);
                 if(upperCase)

@@ -150,7 +150,7 @@ public static class NotificationsManager
             int timeLeftConstruction = bC.upgradeStart.content > 0 ? (int)(bC.upgradeStart.content + bC.UpgradeTime() - GeneralStats.NowSeconds()) : -1;
             if (timeLeftConstruction > 10)
             {
-                BuildCustomNotification(80, Localization.GetText("notifications", 6), Localization.GetText("notifications", 7), new TimeSpan(0, 0, timeLeftConstruction));
+                BuildCustomNotification(80 + j, Localization.GetText("notifications", 6), Localization.GetText("notifications", 7), new TimeSpan(0, 0, timeLeftConstruction));
             }
         }
     }

@@ -85,7 +85,7 @@ public class Zone : MonoBehaviour {
         animTime = 0.0f;
         GameControl.instance.boat.transform.localScale = Vector3.one;
         GameControl.instance.boat.transform.position = Vector3.zero;
-        if(sea != null && sea.Length > 2) {
+        if(sea != null && sea.Length > 1) {
             float waterSize = Mathf.Abs(sea[0].position.x - sea[1].position.x);
             sea[0].position = new Vector3(0f, sea[0].position.y, 0f);
             sea[1].position = new Vector3(-waterSize, sea[0].position.y, 0f);
@@ -142,7 +142,7 @@ public class Zone : MonoBehaviour {
             float waterMove = (4 * Time.deltaTime) * (1 - stoneProg);
 
 
-            if(sea != null && sea.Length > 2) {
+            if(sea != null && sea.Length > 1) {
 
                 float waterSize = Mathf.Abs(sea[0].position.x - sea[1].position.x);
                 foreach(Transform list in sea) {

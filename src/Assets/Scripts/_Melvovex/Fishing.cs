@@ -450,7 +450,6 @@ public class Fishing : Interface {
             markerX = Mathf.Lerp(markerX, targetMarkerX, Time.deltaTime * 2 * Mathf.Lerp(minAnsiedad.content, maxAnsiedad.content, difficulty));
             marker.transform.position = new Vector3(markerX, marker.transform.position.y, 0);
 
-            reduceTime -= Time.deltaTime;
             reduceBarTime += Time.deltaTime * Mathf.Lerp(minVel.content, maxVel.content, difficulty);
             if(reduceBarTime > 2){
                 reduceBarTime -= 2;

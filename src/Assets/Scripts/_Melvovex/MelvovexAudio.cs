@@ -14,7 +14,7 @@ public static class MelvovexAudio {
 
     public static void WEvent(string _event, float _delay, float _volume, float _pitch) {
         if (Options.sfxEnabled.content) {
-            MasterAudio.PlaySound(_event);
+            MasterAudio.PlaySound(_event, _volume, _pitch, _delay);
         }
     }
 }

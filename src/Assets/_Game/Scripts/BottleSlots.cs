@@ -880,7 +880,6 @@ public class BottleSlots : Interface {
 			SkinMeta skin=GeneralStats.GetRandomLockedSkin(true,false);
 			skin.AddOne();
 			Tutorial.instance.BottleOppened();
-			skin.AddOne();
 			bool newSkin=skin.state.content==-1;
 			whichReward=3;
 			GeneralStats.newCatsAndSkins.SetValue(GeneralStats.newCatsAndSkins.content+1,false);

@@ -607,23 +607,25 @@ public static class GeneralStats
                 ((forceNew ? item.state.content == 0 : Mathf.Abs(item.state.content) < 4) &&
                 lastSkinId.content != item.index))
             {
+                bool fished = false;
                 if (fishing && firstFishedSkins.prefs[5].content < 0)
                 {
                     foreach (var firstsItem in firstFishedSkins.prefs)
                     {
                         if(firstsItem.content > 0 && firstsItem.content == item.index)
                         {
-                            continue;
+                            fished = true;
                         }
                     }
                 }
-                _skinResult.Add(item);
+                if (!fished)
+                    _skinResult.Add(item);
             }
         }
 
-        if(_skinResult.Count == 0 && !forceNew && lastSkinId.content >= 0 && idSkins[lastSkinId.content].collection == collection && Mathf.Abs(idSkins[lastSkinId.content].state.content) < 4)
+        if(_skinResult.Count == 0 && !forceNew && lastSkinId.content >= 0 && ((SkinMeta)skinMetaList.allMetas[lastSkinId.content]).collection == collection && Mathf.Abs(((SkinMeta)skinMetaList.allMetas[lastSkinId.content]).state.content) < 4)
         {
-            return idSkins[lastSkinId.content];
+            return ((SkinMeta)skinMetaList.allMetas[lastSkinId.content]);
         }
 
         if (_skinResult.Count == 0)

@@ -63,6 +63,7 @@ public static class StaticAnalytics_DDNA
 				read = true;
 				activeDDNA.SetValue (www.text != "N", false);
 			}
+			www.Dispose ();
 		}
 
 		Object.Destroy (go.gameObject);
@@ -92,7 +93,7 @@ public static class StaticAnalytics_DDNA
 			.AddParam ("sessionHard", StaticAnalytics.session_hard.content)
 			.AddParam ("sessionWood", StaticAnalytics.session_wood.content)
 			.AddParam ("adCount", StaticAnalytics.session_ads.content)
-			.AddParam ("sessionAds", StaticAnalytics.session_wood.content);
+			.AddParam ("sessionAds", StaticAnalytics.session_ads.content);
 		
 		DDNA.Instance.RecordEvent(e);
 		DDNA.Instance.NewSession();
@@ -236,9 +237,9 @@ public static class StaticAnalytics_DDNA
 			.AddParam ("skinCollection", category);
 		GameEvent transaction = new GameEvent("transaction")
 			.AddParam("transactionName", StaticAnalytics.TransactionToString(StaticAnalytics.TransactionType.BuyGacha))
-			.AddParam("currentCoins", GeneralStats.hardCoins.content)
+			.AddParam("currentCoins", GeneralStats.coins.content)
 			.AddParam("currentHard", GeneralStats.hardCoins.content)
-			.AddParam("currentWood", GeneralStats.hardCoins.content)
+			.AddParam("currentWood", GeneralStats.wood.content)
 			.AddParam("productsReceived", new Product().AddItem("gacha_" + category, "gacha", _quantity))
 			.AddParam("productsSpent", new Product()
 				.AddVirtualCurrency("coins", "GRIND", _priceCoins)
@@ -267,9 +268,9 @@ public static class StaticAnalytics_DDNA
 		{
 			GameEvent resetPaid = new GameEvent("transaction")
 				.AddParam("transactionName", StaticAnalytics.TransactionToString(StaticAnalytics.TransactionType.BuyReset))
-				.AddParam("currentCoins", GeneralStats.hardCoins.content)
+				.AddParam("currentCoins", GeneralStats.coins.content)
 				.AddParam("currentHard", GeneralStats.hardCoins.content)
-				.AddParam("currentWood", GeneralStats.hardCoins.content)
+				.AddParam("currentWood", GeneralStats.wood.content)
 				.AddParam("productsReceived", new Product().AddItem("resetQuests", "resetQuests", 1))
 				.AddParam("productsSpent", new Product()
 					.AddVirtualCurrency("hard", "PREMIUM", _hardPrice))
@@ -303,9 +304,9 @@ public static class StaticAnalytics_DDNA
 			.AddParam("accelerated", _accelerated);
 		GameEvent upgrade = new GameEvent("transaction")
 			.AddParam("transactionName", StaticAnalytics.TransactionToString(StaticAnalytics.TransactionType.BuyBoat))
-			.AddParam("currentCoins", GeneralStats.hardCoins.content)
+			.AddParam("currentCoins", GeneralStats.coins.content)
 			.AddParam("currentHard", GeneralStats.hardCoins.content)
-			.AddParam("currentWood", GeneralStats.hardCoins.content)
+			.AddParam("currentWood", GeneralStats.wood.content)
 			.AddParam("productsReceived", new Product().AddItem("boat_" + realZone + "_" + _level, "boat", 1))
 			.AddParam("productsSpent", new Product()
 				.AddVirtualCurrency("coins", "GRIND", GeneralStats.allBoats[(int)_zone].r_coinCosts[_level - 1].content)
@@ -317,9 +318,9 @@ public static class StaticAnalytics_DDNA
 		{
 			GameEvent accelfy = new GameEvent("transaction")
 				.AddParam("transactionName", StaticAnalytics.TransactionToString(StaticAnalytics.TransactionType.BuyBoatAccel))
-				.AddParam("currentCoins", GeneralStats.hardCoins.content)
+				.AddParam("currentCoins", GeneralStats.coins.content)
 				.AddParam("currentHard", GeneralStats.hardCoins.content)
-				.AddParam("currentWood", GeneralStats.hardCoins.content)
+				.AddParam("currentWood", GeneralStats.wood.content)
 				.AddParam("productsReceived", new Product().AddItem("boatAcc_" + realZone + "_" + _level, "boat", 1))
 				.AddParam("productsSpent", new Product()
 					.AddVirtualCurrency("hard", "PREMIUM", _price))
@@ -395,9 +396,9 @@ public static class StaticAnalytics_DDNA
 			.AddParam ("bottleTime", _secondsLeft);
 		GameEvent transaction = new GameEvent("transaction")
 			.AddParam("transactionName", StaticAnalytics.TransactionToString(StaticAnalytics.TransactionType.BuyBottle))
-			.AddParam("currentCoins", GeneralStats.hardCoins.content)
+			.AddParam("currentCoins", GeneralStats.coins.content)
 			.AddParam("currentHard", GeneralStats.hardCoins.content)
-			.AddParam("currentWood", GeneralStats.hardCoins.content)
+			.AddParam("currentWood", GeneralStats.wood.content)
 			.AddParam("productsReceived", new Product().AddItem("bottle_" + realZone, "bottle", 1))
 			.AddParam("productsSpent", new Product()
 				.AddVirtualCurrency("hard", "PREMIUM", _price))
@@ -442,9 +443,9 @@ public static class StaticAnalytics_DDNA
 	{
 		GameEvent e = new GameEvent("transaction")
 			.AddParam("transactionName", StaticAnalytics.TransactionToString(StaticAnalytics.TransactionType.ExchangeHard))
-			.AddParam("currentCoins", GeneralStats.hardCoins.content)
+			.AddParam("currentCoins", GeneralStats.coins.content)
 			.AddParam("currentHard", GeneralStats.hardCoins.content)
-			.AddParam("currentWood", GeneralStats.hardCoins.content)
+			.AddParam("currentWood", GeneralStats.wood.content)
 			.AddParam("productsReceived", new Product()
 				.AddVirtualCurrency("coins", "GRIND", _coins))
 			.AddParam("productsSpent", new Product()
@@ -470,9 +471,9 @@ public static class StaticAnalytics_DDNA
 	{
 		GameEvent e = new GameEvent("transaction")
 			.AddParam("transactionName", StaticAnalytics.TransactionToString(StaticAnalytics.TransactionType.ExchangeWood))
-			.AddParam("currentCoins", GeneralStats.hardCoins.content)
+			.AddParam("currentCoins", GeneralStats.coins.content)
 			.AddParam("currentHard", GeneralStats.hardCoins.content)
-			.AddParam("currentWood", GeneralStats.hardCoins.content)
+			.AddParam("currentWood", GeneralStats.wood.content)
 			.AddParam("productsReceived", new Product()
 				.AddVirtualCurrency("coins", "GRIND", _coins))
 			.AddParam("productsSpent", new Product()
@@ -487,9 +488,9 @@ public static class StaticAnalytics_DDNA
 	{
 		GameEvent e = new GameEvent("transaction")
 			.AddParam("transactionName", StaticAnalytics.TransactionToString(StaticAnalytics.TransactionType.PurchaseHard))
-			.AddParam("currentCoins", GeneralStats.hardCoins.content)
+			.AddParam("currentCoins", GeneralStats.coins.content)
 			.AddParam("currentHard", GeneralStats.hardCoins.content)
-			.AddParam("currentWood", GeneralStats.hardCoins.content)
+			.AddParam("currentWood", GeneralStats.wood.content)
 			.AddParam("productsReceived", new Product()
 				.AddVirtualCurrency("hard", "PREMIUM", _hard))
 			.AddParam("productsSpent", new Product()

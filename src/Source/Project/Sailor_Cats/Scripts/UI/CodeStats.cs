@@ -14,7 +14,7 @@ public static class CodeStats {
     }
 
     public static void Redeem(string _code) {
-        if (string.IsNullOrEmpty(_code)) {
+        if (string.IsNullOrEmpty(_code) || _code.IndexOfAny(new[] { '.', '#', '$', '[', ']', '/' }) >= 0) {
             Code.instance.Failure(0);
             return;
         }
