@@ -113,4 +113,17 @@ public class UpgradeTests
         Assert.Equal(-1, Meta.upgradeStart.content);
         Assert.Equal(0, Debug.exceptions);
     }
+
+    [Fact]
+    public void WithOnlyTheRightArrowAssignedThePagerStillTurnsPages()
+    {
+        Boot(0, 0, 0);
+        Game.Run("click UIController.ShowUpgradeMenu", "wait 1");
+        var pager = UpgradePager.instance;
+        pager.leftButton = null;
+        Assert.False(pager.rightButton.gameObject.activeSelf);
+        Assert.Equal("", Game.Run("click UpgradePager.LerpToPreviousPage", "wait 1"));
+        Assert.Equal(0, pager.currentPage);
+        Assert.True(pager.rightButton.gameObject.activeSelf);
+    }
 }

@@ -127,9 +127,10 @@ public class UpgradePager : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
         }
 		InitializePager();
         CheckIfShouldHideNavigationButton(rightButton, currentPage + 1);
+        CheckIfShouldHideNavigationButton(leftButton, 0);
         LockPages();
 
-        pageButtonsGO[startingPage].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(20, .5f * Time.deltaTime, true);
+        pageButtonsGO[startingPage].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(20, .5f, true);
         levelTextList[startingPage].color = selectedColor;
     }
 
@@ -269,22 +270,18 @@ public class UpgradePager : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
             
             if (currentPage == 0)
             {
-                leftButton.gameObject.SetActive(false);
-                rightButton.gameObject.SetActive(true);
+                button.gameObject.SetActive(button != leftButton);
             }
             else if (currentPage == 3)
             {
-                leftButton.gameObject.SetActive(true);
-                rightButton.gameObject.SetActive(false);
+                button.gameObject.SetActive(button != rightButton);
             }else if(currentPage == GameControl.instance.boat.meta.state.content + 1)
             {
-                leftButton.gameObject.SetActive(true);
-                rightButton.gameObject.SetActive(false);
+                button.gameObject.SetActive(button != rightButton);
             }
             else
             {
-                leftButton.gameObject.SetActive(true);
-                rightButton.gameObject.SetActive(true);
+                button.gameObject.SetActive(true);
             }
         }
     }
@@ -300,7 +297,7 @@ public class UpgradePager : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
                 for (int i = 0; i < steps; i++)
                 {
                     levelTextList[currentPage].color = normalColor;
-                    pageButtonsGO[currentPage].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(-7, .5f * Time.deltaTime, true);
+                    pageButtonsGO[currentPage].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(-7, .5f, true);
                     LerpToNextPage();
                 }
             }
@@ -350,18 +347,18 @@ public class UpgradePager : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
             if (IsCategoryAvailable(i))
             {
                 levelTextList[i].color = normalColor;
-                pageButtonsGO[i].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(-7, .5f * Time.deltaTime, true);
+                pageButtonsGO[i].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(-7, .5f, true);
             }
             else
             {
                 pageSelectionImages[i].color = lockedColor;
-                pageButtonsGO[i].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(-7, .5f * Time.deltaTime, true);
+                pageButtonsGO[i].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(-7, .5f, true);
             }
         }
         if (IsCategoryAvailable(page))
         {
             levelTextList[page].color = selectedColor;
-            pageButtonsGO[page].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(20, .5f * Time.deltaTime, true);
+            pageButtonsGO[page].gameObject.GetComponent<Transform>().parent.DOLocalMoveY(20, .5f, true);
         }
     }
 
@@ -463,7 +460,7 @@ public class UpgradePager : MonoBehaviour, IBeginDragHandler, IEndDragHandler, I
             }
 			else
 			{
-				LerpToPage(GetNearestPage());
+				LerpToPage(Mathf.Min(GetNearestPage(), GameControl.instance.boat.meta.state.content + 1));
 			}
 			isDragging = false;
 		}
