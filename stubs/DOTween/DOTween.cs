@@ -20,6 +20,14 @@ namespace DG.Tweening
             return n;
         }
 
+        /// <summary>Stops the running tweens of one target where they are; returns how many.</summary>
+        internal static int Kill(UnityEngine.Object target)
+        {
+            int n = 0;
+            foreach (var t in running) if (t is Tweener w && w.target == target) { t.killed = true; n++; }
+            return n;
+        }
+
         internal static T Add<T>(T t) where T : Tween
         {
             running.Add(t);
@@ -45,7 +53,7 @@ namespace DG.Tweening
 
     public class Tweener : Tween
     {
-        readonly UnityEngine.Object target;
+        internal readonly UnityEngine.Object target;
         readonly float duration;
         readonly Func<Action<float>> start;
         Action<float> apply;
@@ -69,6 +77,8 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        public static int DOKill(this Component target) { return DOTween.Kill(target); }
+
         public static Tweener DOScale(this Transform target, float endValue, float duration)
         {
             return DOTween.Add(new Tweener(target, duration, () =>

@@ -56,6 +56,7 @@ public class CatScroller : ScrollRect, IPointerUpHandler
     public override void OnInitializePotentialDrag(PointerEventData eventData)
     {
         itemPressedCopy = null;
+        locationIndex = -1;
         if (eventData.pointerId < 1 && (GeneralStats.tutorialPhase.content != 9))
         {
 
@@ -155,6 +156,7 @@ public class CatScroller : ScrollRect, IPointerUpHandler
         {
             BackStackAndroid.Instance.shouldGoBack = true;
             EditorController.instance.hide = false;
+            trash.MoveInUI();
             if (itemPressedCopy != null) { SailorPool.ReturnCat(itemPressedCopy); }
             if (!wentOutOfPreviewAtLeastOnce)
             {
@@ -182,7 +184,8 @@ public class CatScroller : ScrollRect, IPointerUpHandler
             Vector3 touchPos = Camera.main.ScreenToWorldPoint(screenPosition);
             itemPressedCopy.transform.position = touchPos;
             float trashDistance = Vector3.Distance(touchPos, trash.gameObject.transform.position);
-            DOTween.KillAll();
+            trash.gameObject.transform.DOKill();
+            trash.gameObject.GetComponent<Image>().DOKill();
             if (trashDistance < 9.0225f)
             {
                 trash.gameObject.transform.DOScale(1.4f, 0.4f);

@@ -235,6 +235,9 @@ public class NestedScroller : ScrollRect
                     itemPressedImageGO.transform.localPosition = itemPressedImageGOInitialLocalPosition;
                     itemPressedImageGO.GetComponentInChildren<Cat>().SetupOrder(itemPressedImageGO.GetComponentInChildren<Cat>().currentPos);
                     itemPressedScrollerCell.itemCat.SetupCatPartsVisibility();
+                    SailorPool.ReturnSailor(catPreview, skinPreview);
+                    catPreview = null;
+                    skinPreview = null;
                 }
                 if (behaviourB)
                 {
@@ -277,9 +280,9 @@ public class NestedScroller : ScrollRect
             if (!GameControl.instance.boat.slots[i].scenarioNPC)
             {
                 float distance = Vector3.Distance(itemPressedImageGO.transform.position, GameControl.instance.boat.slots[i].transform.position);
-                if (distance < minDistance)
+                if (distance < minDistance || distance >= minDistanceToShowPreviewOnSlot)
                 {
-                    minDistance = distance;
+                    minDistance = Mathf.Min(minDistance, distance);
                     if (distance < minDistanceToShowPreviewOnSlot)
                     {
                         if (!GameControl.instance.boat.slots[i].isShowingCatPreview && !GameControl.instance.boat.slots[i].isShowingSkinPreview)

@@ -389,8 +389,8 @@ public class Cat : MonoBehaviour
         bodyRend.SetPropertyBlock(bodyRendBlock);
         armLRend.SetPropertyBlock(armLRendBlock);
         armRRend.SetPropertyBlock(armRRendBlock);
-        earLRend.SetPropertyBlock(earLRendBlock);
-        earRRend.SetPropertyBlock(earRRendBlock);
+        if (earLRend != null) earLRend.SetPropertyBlock(earLRendBlock);
+        if (earRRend != null) earRRend.SetPropertyBlock(earRRendBlock);
         if (tailRend != null) tailRend.SetPropertyBlock(tailRendBlock);
         if (eyeLRend != null) eyeLRend.SetPropertyBlock(eyeLRendBlock);
         if (eyeRRend != null) eyeRRend.SetPropertyBlock(eyeRRendBlock);
@@ -522,8 +522,8 @@ public class Cat : MonoBehaviour
 
         armLRend.enabled = !hideHands;
         armRRend.enabled = !hideHands;
-        earLRend.enabled = !hideEars;
-        earRRend.enabled = !hideEars;
+        if (earLRend != null) earLRend.enabled = !hideEars;
+        if (earRRend != null) earRRend.enabled = !hideEars;
         if (tailRend != null) tailRend.enabled = !hideTail;
         if (mouthRend != null) mouthRend.enabled = !hideMouth;
     }
