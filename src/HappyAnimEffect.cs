@@ -27,6 +27,7 @@ class HappyAnimExpression : CatExpression {
 		mouthTime -= Time.deltaTime;
 		if(mouthTime <= 0.0f) {
 			mouthMode = !mouthMode;
+			mouthReplacement = mouthMode ? null : CatExpressionsCentral.instance.openMouth;
 			mouthTime = UnityEngine.Random.Range(1.5f, 3f);
 		}
     }

@@ -519,11 +519,12 @@ public class RelicsPager : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
                 ParentUnusedPageToTransform(pageTransform0);
             }
 
-            UpdateUnusedPageFillerRelic(currentPage+1);
-            LerpToPage(currentPage+1);
+            UpdateUnusedPageFillerRelic(pageIndex);
+            LerpToPage(pageIndex);
 
             if (usedPageIndex == 0) usedPageIndex = 1;
             else usedPageIndex = 0;
+            unusedPageIndex = 1 - usedPageIndex;
         }
         else if (pageIndex == 0)
         {
@@ -544,6 +545,7 @@ public class RelicsPager : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
 
             if (usedPageIndex == 0) usedPageIndex = 1;
             else usedPageIndex = 0;
+            unusedPageIndex = 1 - usedPageIndex;
         }
     }
 

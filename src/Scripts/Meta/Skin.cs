@@ -273,7 +273,7 @@ public class Skin : MonoBehaviour
             {
                 (tailRend as SpriteRenderer).maskInteraction = _interaction ? SpriteMaskInteraction.VisibleInsideMask : SpriteMaskInteraction.None;
             }
-            else if(tailRend != null)
+            else if(tailReplacer != null)
             {
                 tailReplacer.material = _interaction ? CatExpressionsCentral.instance.tailMaterialMasked : CatExpressionsCentral.instance.tailMaterial;
                 tailRend.SetPropertyBlock(tailRendBlock);
