@@ -11,21 +11,10 @@ namespace DG.Tweening
     {
         static readonly List<Tween> running = new List<Tween>();
 
-        /// <summary>Stops every running tween where it is; returns how many.</summary>
-        public static int KillAll()
+        /// <summary>Stops the running tweens of one target where they are.</summary>
+        internal static void Kill(UnityEngine.Object target)
         {
-            int n = running.Count;
-            foreach (var t in running) t.killed = true;
-            running.Clear();
-            return n;
-        }
-
-        /// <summary>Stops the running tweens of one target where they are; returns how many.</summary>
-        internal static int Kill(UnityEngine.Object target)
-        {
-            int n = 0;
-            foreach (var t in running) if (t is Tweener w && w.target == target) { t.killed = true; n++; }
-            return n;
+            foreach (var t in running) if (t is Tweener w && w.target == target) t.Kill();
         }
 
         internal static T Add<T>(T t) where T : Tween
@@ -77,7 +66,7 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static int DOKill(this Component target) { return DOTween.Kill(target); }
+        public static void DOKill(this Component target) { DOTween.Kill(target); }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
         {
