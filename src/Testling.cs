@@ -8,7 +8,7 @@ public class Testling : MonoBehaviour {
 	public static Testling instance; 
 	public static int active = 10;
 	public static ForceAds noAdsDebug = ForceAds.DontForce;
-	public static bool active2 = false;
+	public static bool panelOpen = false;
 	List<TestlingUnit> testlings;
 	public enum ForceAds {DontForce, ForceOn, ForceOff};
 	public EventSystem system;
@@ -196,14 +196,14 @@ public class Testling : MonoBehaviour {
 	
 	bool clean = true;
 	public void OnGUI() {
-		bool newState = (active > 0 || !active2);
+		bool newState = (active > 0 || !panelOpen);
 		if(system.enabled != newState) system.enabled = newState;
 		if(active > 0) return;
 		float height = Screen.height * 0.05f;
 		if(GUI.Button(new Rect(0, 0, height * 2, height * 2), "")) {
-			active2 = !active2;
+			panelOpen = !panelOpen;
 		}
-		if(active2) {
+		if(panelOpen) {
 			string adsStatus = "Normal";
 			switch(noAdsDebug) {
 				case ForceAds.DontForce:
@@ -227,15 +227,15 @@ public class Testling : MonoBehaviour {
 				else if(clean) StartCoroutine(AllStart());
 				else ClearAll();
 			}
-			float _y = 3f;
-			float _x = 0f;
-			float _x_start = 0f;
+			float top = 3f;
+			float row = 0f;
+			float left = 0f;
 			for(int i = 0; i < testlings.Count; i++) {
-				testlings[i].Print(_x_start, (_y + _x * 2) * height);
-				_x += 1;
-				if(_x >= 17) {
-					_x = 0;
-					_x_start = Screen.width * 0.5f;
+				testlings[i].Print(left, (top + row * 2) * height);
+				row += 1;
+				if(row >= 17) {
+					row = 0;
+					left = Screen.width * 0.5f;
 					continue;
 				}
 			}
