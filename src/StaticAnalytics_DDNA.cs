@@ -316,7 +316,7 @@ public static class StaticAnalytics_DDNA
 			.AddParam("userXP", GeneralStats.GetTotalXP());
 		if (_accelerated)
 		{
-			GameEvent accelfy = new GameEvent("transaction")
+			GameEvent acceleration = new GameEvent("transaction")
 				.AddParam("transactionName", StaticAnalytics.TransactionToString(StaticAnalytics.TransactionType.BuyBoatAccel))
 				.AddParam("currentCoins", GeneralStats.coins.content)
 				.AddParam("currentHard", GeneralStats.hardCoins.content)
@@ -327,7 +327,7 @@ public static class StaticAnalytics_DDNA
 				.AddParam("transactionType", "PURCHASE")
 				.AddParam("userLevel", GeneralStats.GetCurrentLevel ().index + 1)
 				.AddParam("userXP", GeneralStats.GetTotalXP());
-			DDNA.Instance.RecordEvent(accelfy);
+			DDNA.Instance.RecordEvent(acceleration);
 		}
 		DDNA.Instance.RecordEvent(boat);
 		DDNA.Instance.RecordEvent(upgrade);
