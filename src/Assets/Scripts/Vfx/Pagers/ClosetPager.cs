@@ -224,7 +224,7 @@ public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragH
                 MelvovexAudio.WEvent("popup", 0f, 1f, 1f);
                 SkinPopup p = PopupPool.Instance.ReusePopup<SkinPopup>();
                 p.ForceSortingOrder(closetCanvas.GetComponent<Canvas>().sortingOrder + 150);
-                p.PrepareFor(GeneralStats.idSkins[170], true, false);
+                p.PrepareFor(GeneralStats.idSkins[(int)Ids.FACEBOOK], true, false);
                 popup = p;
             }
             else if (twitterFlag)
@@ -241,7 +241,7 @@ public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragH
                 MelvovexAudio.WEvent("popup", 0f, 1f, 1f);
                 SkinPopup p = PopupPool.Instance.ReusePopup<SkinPopup>();
                 p.ForceSortingOrder(closetCanvas.GetComponent<Canvas>().sortingOrder + 150);
-                p.PrepareFor(GeneralStats.idSkins[169], true, false);
+                p.PrepareFor(GeneralStats.idSkins[(int)Ids.TWITTER], true, false);
                 popup = p;
             }
             else if (youtubeFlag)
@@ -258,7 +258,7 @@ public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragH
                 MelvovexAudio.WEvent("popup", 0f, 1f, 1f);
                 SkinPopup p = PopupPool.Instance.ReusePopup<SkinPopup>();
                 p.ForceSortingOrder(closetCanvas.GetComponent<Canvas>().sortingOrder + 150);
-                p.PrepareFor(GeneralStats.idSkins[173], true, false);
+                p.PrepareFor(GeneralStats.idSkins[(int)Ids.YOUTUBE], true, false);
                 popup = p;
             }
             else if (instagramFlag)
@@ -275,7 +275,7 @@ public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragH
                 MelvovexAudio.WEvent("popup", 0f, 1f, 1f);
                 SkinPopup p = PopupPool.Instance.ReusePopup<SkinPopup>();
                 p.ForceSortingOrder(closetCanvas.GetComponent<Canvas>().sortingOrder + 150);
-                p.PrepareFor(GeneralStats.idSkins[168], true, false);
+                p.PrepareFor(GeneralStats.idSkins[(int)Ids.INSTAGRAM], true, false);
                 popup = p;
             }
             else if (hopFlag)
@@ -309,7 +309,7 @@ public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragH
                 MelvovexAudio.WEvent("popup", 0f, 1f, 1f);
                 SkinPopup p = PopupPool.Instance.ReusePopup<SkinPopup>();
                 p.ForceSortingOrder(closetCanvas.GetComponent<Canvas>().sortingOrder + 150);
-                p.PrepareFor(GeneralStats.idSkins[172], true, false);
+                p.PrepareFor(GeneralStats.idSkins[(int)Ids.RATE], true, false);
                 popup = p;
             }
         }
@@ -580,7 +580,7 @@ public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragH
                 }
                 else
                 {
-                    if (meta.Equals(GeneralStats.idSkins[172]))
+                    if (meta.Equals(GeneralStats.idSkins[(int)Ids.RATE]))
                     {
                         MelvovexAudio.WEvent("popup", 0f, 1f, 1f);
                         RatePopup p = PopupPool.Instance.ReusePopup<RatePopup>();
