@@ -213,8 +213,8 @@ public class OptionsBoard : Interface {
         if (GeneralStats.idSkins[(int)Ids.RATE].state.content == 0) { // Locked
             MelvovexAudio.WEvent("popup");
             popup = PopupPool.Instance.ReusePopup<RatePopup>();
-            ((object)popup as RatePopup).ForceSortingOrder(canvas.sortingOrder + 150);
-            ((object)popup as RatePopup).Prepare();
+            (popup as RatePopup).ForceSortingOrder(canvas.sortingOrder + 150);
+            (popup as RatePopup).Prepare();
         } else {
             ExternalWebPlayerInteraction("rate");
         }
@@ -225,8 +225,8 @@ public class OptionsBoard : Interface {
         if (GeneralStats.idSkins[(int)Ids.TWITTER].state.content == 0) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
-            ((object)popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
-            ((object)popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.TWITTER], true);
+            (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
+            (popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.TWITTER], true);
         } else {
             ExternalWebPlayerInteraction("twitter");
         }
@@ -237,8 +237,8 @@ public class OptionsBoard : Interface {
         if (GeneralStats.idSkins[(int)Ids.FACEBOOK].state.content == 0) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
-            ((object)popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
-            ((object)popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.FACEBOOK], true);
+            (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
+            (popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.FACEBOOK], true);
         } else {
             ExternalWebPlayerInteraction("facebook");
         }
@@ -249,8 +249,8 @@ public class OptionsBoard : Interface {
         if (GeneralStats.idSkins[(int)Ids.INSTAGRAM].state.content == 0) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
-            ((object)popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
-            ((object)popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.INSTAGRAM], true);
+            (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
+            (popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.INSTAGRAM], true);
         } else {
             ExternalWebPlayerInteraction("instagram");
         }
@@ -268,8 +268,8 @@ public class OptionsBoard : Interface {
         if (GeneralStats.idSkins[(int)Ids.TWITTER].state.content == 0) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
-            ((object)popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
-            ((object)popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.TWITTER], true);
+            (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
+            (popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.TWITTER], true);
         } else {
             ExternalWebPlayerInteraction("twitter");
         }
@@ -281,8 +281,8 @@ public class OptionsBoard : Interface {
         if (GeneralStats.idSkins[(int)Ids.FACEBOOK].state.content == 0) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
-            ((object)popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
-            ((object)popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.FACEBOOK], true);
+            (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
+            (popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.FACEBOOK], true);
         } else {
             ExternalWebPlayerInteraction("facebook");
         }
@@ -294,8 +294,8 @@ public class OptionsBoard : Interface {
         if (GeneralStats.idSkins[(int)Ids.INSTAGRAM].state.content == 0) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
-            ((object)popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
-            ((object)popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.INSTAGRAM], true);
+            (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
+            (popup as CatPopup).PrepareForLockedSkin(GeneralStats.idSkins[(int)Ids.INSTAGRAM], true);
         } else {
             ExternalWebPlayerInteraction("instagram");
         }
