@@ -100,7 +100,6 @@ public class CatPopup : Popup {
     }
 
     public void PrepareForLockedSkin(SkinMeta _meta, bool blockSizeResize = false) {
-        SkinMeta metaAux = _meta;
         if (blockSizeResize) {
             bottomText.rectTransform.anchoredPosition = new Vector3(0.3f, -267.7f);
             bottomText.rectTransform.sizeDelta = new Vector2(bottomText.rectTransform.rect.width, 134.64f);
@@ -125,16 +124,16 @@ public class CatPopup : Popup {
         cat.transform.localPosition = Vector3.zero;
         if (_meta.collection == MetaCategory.Collection.Special) {
             if (_meta.achievementType == SkinMeta.Achievement.FindRelics) {
-                bottomText.text = Localization.GetText("achievement_cats_skins", 1).Replace("{0}", Localization.GetText("zones", metaAux.unlockTextId));
+                bottomText.text = Localization.GetText("achievement_cats_skins", 1).Replace("{0}", Localization.GetText("zones", _meta.unlockTextId));
                 cat.SetLocked();
             } else if (_meta.achievementType == SkinMeta.Achievement.UpgradeBoat) {
-                bottomText.text = Localization.GetText("achievement_cats_skins", 2).Replace("{0}", Localization.GetText("boat_names", metaAux.unlockTextId));
+                bottomText.text = Localization.GetText("achievement_cats_skins", 2).Replace("{0}", Localization.GetText("boat_names", _meta.unlockTextId));
                 cat.SetLocked();
             } else if (_meta.achievementType == SkinMeta.Achievement.Other) {
-                bottomText.text = Localization.GetText("achievement_cats_skins", metaAux.unlockTextId);
+                bottomText.text = Localization.GetText("achievement_cats_skins", _meta.unlockTextId);
                 cat.SetLocked();
             } else if (_meta.achievementType == SkinMeta.Achievement.InstallHappyHop) {
-                bottomText.text = Localization.GetText("achievement_cats_skins", metaAux.unlockTextId);
+                bottomText.text = Localization.GetText("achievement_cats_skins", _meta.unlockTextId);
                 hopCheckButton.onClick.RemoveAllListeners();
                 hopCheckButton.onClick.AddListener(() => {
                     GameControl.instance.CheckUnlocks();
@@ -151,7 +150,7 @@ public class CatPopup : Popup {
             } else if (_meta.achievementType == SkinMeta.Achievement.VisitRRSS) {
                 bottomText.rectTransform.anchoredPosition = new Vector3(0.3f, -267.7f);
                 bottomText.rectTransform.sizeDelta = new Vector2(bottomText.rectTransform.rect.width, 150f);
-                bottomText.text = Localization.GetText("achievement_cats_skins", metaAux.unlockTextId);
+                bottomText.text = Localization.GetText("achievement_cats_skins", _meta.unlockTextId);
                 if(Application.internetReachability != NetworkReachability.NotReachable) {
                     socialButton.gameObject.transform.parent.gameObject.SetActive(true);
                 }
@@ -160,7 +159,7 @@ public class CatPopup : Popup {
             } else if (_meta.achievementType == SkinMeta.Achievement.Cloud) {
                 bottomText.rectTransform.anchoredPosition = new Vector3(0.3f, -267.7f);
                 bottomText.rectTransform.sizeDelta = new Vector2(bottomText.rectTransform.rect.width, 150f);
-                bottomText.text = Localization.GetText("achievement_cats_skins", metaAux.unlockTextId);
+                bottomText.text = Localization.GetText("achievement_cats_skins", _meta.unlockTextId);
 
                 if(Application.internetReachability != NetworkReachability.NotReachable) {
                     hopCheckButton.gameObject.transform.parent.gameObject.SetActive(true);
@@ -180,10 +179,10 @@ public class CatPopup : Popup {
                 });
             }
         } else {
-            bottomText.text = Localization.GetText("achievement_cats_skins", 13).Replace("{0}", Localization.GetText("skin_collections", (int)metaAux.collection));
+            bottomText.text = Localization.GetText("achievement_cats_skins", 13).Replace("{0}", Localization.GetText("skin_collections", (int)_meta.collection));
             cat.SetLocked();
         }
-        titleText.text = metaAux.GetName();
+        titleText.text = _meta.GetName();
         if (closetButton.activeSelf) {
             closetButton.SetActive(false);
         }
