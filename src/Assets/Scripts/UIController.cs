@@ -597,34 +597,34 @@ public class UIController : Interface
     public void SetHomeButtonsVisible(bool _mode)
     {
 
-        bool booly = _mode;
+        bool visible = _mode;
         if (GameControl.instance.boat.meta.upgradeStart.content > 0)
         {
-            booly = false;
+            visible = false;
         }
 
-        if (lowerHUD.blocksRaycasts != booly)
+        if (lowerHUD.blocksRaycasts != visible)
         {
-            lowerHUD.alpha = booly ? 1 : 0;
-            lowerHUD.blocksRaycasts = booly;
-            lowerHUD.interactable = booly;
+            lowerHUD.alpha = visible ? 1 : 0;
+            lowerHUD.blocksRaycasts = visible;
+            lowerHUD.interactable = visible;
         }
         if (BottleSlots.instance != null)
         {
             CanvasGroup bottles = BottleSlots.instance.canvasGroupEditor;
-            bottles.alpha = booly ? 1 : 0;
-            if (bottles.blocksRaycasts != booly)
+            bottles.alpha = visible ? 1 : 0;
+            if (bottles.blocksRaycasts != visible)
             {
-                bottles.blocksRaycasts = booly;
-                bottles.interactable = booly;
+                bottles.blocksRaycasts = visible;
+                bottles.interactable = visible;
             }
         }
 
-        questButtonHUD.alpha = booly ? 1 : 0;
-        if (questButtonHUD.blocksRaycasts != booly)
+        questButtonHUD.alpha = visible ? 1 : 0;
+        if (questButtonHUD.blocksRaycasts != visible)
         {
-            questButtonHUD.blocksRaycasts = booly;
-            questButtonHUD.interactable = booly;
+            questButtonHUD.blocksRaycasts = visible;
+            questButtonHUD.interactable = visible;
         }
     }
     public void PurchasedPopUp(bool shells, int qty)
@@ -690,7 +690,7 @@ public class UIController : Interface
         LevelMeta prev = GeneralStats.GetCurrentLevel();
         int prevXp = GeneralStats.levelPref.currentXP.content;
         int xpLeft = 0;
-        int challengeX = xp;
+        int xpAdded = xp;
         bool up = false;
         if (prev.index + 1 == GeneralStats.levelMetas.Length)
         {
@@ -699,14 +699,14 @@ public class UIController : Interface
         if (prevXp + xp >= prev.r_xpBase.content)
         {
             xpLeft = (xp + prevXp) - prev.r_xpBase.content;
-            challengeX = prev.r_xpBase.content - prevXp;
+            xpAdded = prev.r_xpBase.content - prevXp;
             GeneralStats.levelPref.currentLevel.SetValue(GeneralStats.levelPref.currentLevel.content + 1);
             GeneralStats.levelPref.currentXP.SetValue(0);
             up = true;
         }
         else
         {
-            GeneralStats.levelPref.currentXP.SetValue(GeneralStats.levelPref.currentXP.content + challengeX);
+            GeneralStats.levelPref.currentXP.SetValue(GeneralStats.levelPref.currentXP.content + xpAdded);
         }
         LevelMeta actual = GeneralStats.GetCurrentLevel();
         if (up)
