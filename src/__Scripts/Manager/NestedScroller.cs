@@ -210,7 +210,7 @@ public class NestedScroller : ScrollRect
         BackStackAndroid.Instance.shouldGoBack = true;
         if (eventData.pointerId < 1)
         {
-            bool behaviourB = false;
+            bool cancelPagerDrag = false;
             if ((deltaDrag.magnitude < margin) || !routeToParent2)
             {
                 if (itemPressed != null)
@@ -218,16 +218,16 @@ public class NestedScroller : ScrollRect
                     SetItemAtSlot();
                     pageFillerA.UpdatePage();
                     pageFillerB.UpdatePage();
-                    behaviourB = true;
+                    cancelPagerDrag = true;
                 }
                 else
                 {
-                    behaviourB = false;
+                    cancelPagerDrag = false;
                 }
                 editPager.OnCancelDrag();
 
             }
-            behaviourB = behaviourB || (Mathf.Abs(realDeltaDrag.y) > Mathf.Abs(realDeltaDrag.x));
+            cancelPagerDrag = cancelPagerDrag || (Mathf.Abs(realDeltaDrag.y) > Mathf.Abs(realDeltaDrag.x));
             if (routeToParent2 || deltaDrag.magnitude < margin)
             {
                 if (itemPressed != null)
@@ -239,7 +239,7 @@ public class NestedScroller : ScrollRect
                     catPreview = null;
                     skinPreview = null;
                 }
-                if (behaviourB)
+                if (cancelPagerDrag)
                 {
                     editPager.OnCancelDrag();
                 }
