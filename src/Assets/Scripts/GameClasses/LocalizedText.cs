@@ -16,7 +16,7 @@ public class LocalizedText : MonoBehaviour
     public bool capitalizedSP = false;
     public bool adapted = false;
     public bool special = false;
-    private string rText = string.Empty;
+    private string lastText = string.Empty;
     private Text m_text = null;
     public Text text
     {
@@ -65,28 +65,28 @@ public class LocalizedText : MonoBehaviour
         {
             if (id >= 0)
             {
-                string textable = string.Empty;
+                string localized = string.Empty;
                 if(capitalized)
                 {
-                    textable = Localization.GetCapitalized(id, capitalizedSize, capitalizedSP, index);
+                    localized = Localization.GetCapitalized(id, capitalizedSize, capitalizedSP, index);
                 }else
-                    textable = Localization.GetText(index, id);
+                    localized = Localization.GetText(index, id);
                 if(upperCase)
                 {
-                    textable = textable.ToUpper();
+                    localized = localized.ToUpper();
                 }
-                textable += suffix;
-                Set(textable);
+                localized += suffix;
+                Set(localized);
             }
         }
     }
 
     public void Set(string _text)
     {
-        if(_text != rText)
+        if(_text != lastText)
         {
             text.resizeTextForBestFit = bestFit && (!Localization.rtl || adapted);
-            rText = _text;
+            lastText = _text;
 
             if(Localization.rtl) 
             {
@@ -123,7 +123,7 @@ public class LocalizedText : MonoBehaviour
         {
             text.text = text.text + _separator + _text;
         }
-        rText = text.text;
+        lastText = text.text;
     }
 
     List<string> markTags;
