@@ -28,7 +28,7 @@ public class Options : MonoBehaviour {
         }
     }
 
-    public static string Gcen() {
+    public static string GameCenterId() {
         return GCenter.ready && GCenter.logged ? GCenter.id : "";
     }
 

@@ -107,7 +107,7 @@ public class OptionsBoard : Interface {
         UpdateOptionsBoard();
     }
     public void UpdateOptionsBoard() {
-        gamecenterText.text = Options.Gcen();
+        gamecenterText.text = Options.GameCenterId();
         UpdateSFXSliderButton();
         UpdateMusicSliderButton();
         UpdateNotificationsSliderButton();
