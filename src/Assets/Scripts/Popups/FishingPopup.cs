@@ -259,12 +259,12 @@ public class FishingPopup : Popup
             niceButton.SetActive(false);
         if (getMoreButton.activeSelf)
             getMoreButton.SetActive(false);
-        Cat _c = SailorPool.GetCat(_cat);
-        _c.transform.SetParent(catContainer);
-        _c.SetupOrder(20);
-        _c.SetupLayer("Popup");
-        _c.transform.localScale = Vector3.one;
-        _c.transform.localPosition = Vector3.zero;
+        Cat cat = SailorPool.GetCat(_cat);
+        cat.transform.SetParent(catContainer);
+        cat.SetupOrder(20);
+        cat.SetupLayer("Popup");
+        cat.transform.localScale = Vector3.one;
+        cat.transform.localPosition = Vector3.zero;
     }
 
     public void NiceButton()
