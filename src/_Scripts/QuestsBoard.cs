@@ -57,7 +57,7 @@ public class QuestsBoard : Interface
     public Color finishedIconBackgroundColor;
 
     private float idleTime = 0f;
-    private float[] idleTime2 = new float[] { 0f, 0f, 0f };
+    private float[] iconIdleTimes = new float[] { 0f, 0f, 0f };
 
     #region Awake, Start, Update
 
@@ -311,7 +311,7 @@ public class QuestsBoard : Interface
         {
             if (DailySystem.currentQuests[i].progress >= 1f && DailySystem.currentQuests[i].state.content != 1)
             {
-                idleTime2[i] = GameControl.instance.Idle(iconsIdlePartents[i], questsIcons[i][DailySystem.quests[i].content != -5 ? DailySystem.quests[i].content : 3].gameObject.transform.localScale.z, idleTime2[i], 0.98f, 1.05f, 2.5f);
+                iconIdleTimes[i] = GameControl.instance.Idle(iconsIdlePartents[i], questsIcons[i][DailySystem.quests[i].content != -5 ? DailySystem.quests[i].content : 3].gameObject.transform.localScale.z, iconIdleTimes[i], 0.98f, 1.05f, 2.5f);
             }
             else
             {
