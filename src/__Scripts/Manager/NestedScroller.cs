@@ -10,7 +10,7 @@ using UnityEngine.EventSystems;
 public class NestedScroller : ScrollRect
 {
     bool routeToParent;
-    bool routeToParent2;
+    bool dragRoutedToParent;
     // Usefull for gameobject reference manipulation
     GameObject itemPressed;
     // Usefull for track the cat that is being dragged around (just a copy)
@@ -158,7 +158,7 @@ public class NestedScroller : ScrollRect
         {
             if (itemPressed == null)
             {
-                routeToParent2 = true;
+                dragRoutedToParent = true;
                 deltaDrag = Vector3.one * margin * 2;
             }
             var touchPos = Camera.main.ScreenToWorldPoint(eventData.position);
@@ -171,17 +171,17 @@ public class NestedScroller : ScrollRect
                 {
                     if (itemPressedScrollerCell.isSideScrollerCell && (Math.Abs(deltaDrag.y) / Math.Abs(deltaDrag.x) > 0.25f))
                     {
-                        routeToParent2 = false;
+                        dragRoutedToParent = false;
                         editPager.OnCancelDrag();
                     }
                     else if (!itemPressedScrollerCell.isSideScrollerCell && (Math.Abs(deltaDrag.y) / Math.Abs(deltaDrag.x) > 0.5f))
                     {
-                        routeToParent2 = false;
+                        dragRoutedToParent = false;
                         editPager.OnCancelDrag();
                     }
                     else
                     {
-                        routeToParent2 = true;
+                        dragRoutedToParent = true;
                         itemPressedImageGO.transform.localPosition = itemPressedImageGOInitialLocalPosition;
                     }
                 }
@@ -192,7 +192,7 @@ public class NestedScroller : ScrollRect
                 editPager.OnDrag(eventData);
                 MovePressedItem(eventData);
             }
-            else if (routeToParent2)
+            else if (dragRoutedToParent)
             {
                 editPager.OnDrag(eventData);
             }
@@ -211,7 +211,7 @@ public class NestedScroller : ScrollRect
         if (eventData.pointerId < 1)
         {
             bool cancelPagerDrag = false;
-            if ((deltaDrag.magnitude < margin) || !routeToParent2)
+            if ((deltaDrag.magnitude < margin) || !dragRoutedToParent)
             {
                 if (itemPressed != null)
                 {
@@ -228,7 +228,7 @@ public class NestedScroller : ScrollRect
 
             }
             cancelPagerDrag = cancelPagerDrag || (Mathf.Abs(realDeltaDrag.y) > Mathf.Abs(realDeltaDrag.x));
-            if (routeToParent2 || deltaDrag.magnitude < margin)
+            if (dragRoutedToParent || deltaDrag.magnitude < margin)
             {
                 if (itemPressed != null)
                 {
