@@ -36,7 +36,7 @@ public class FishingPopup : Popup
     public GameObject mapMenu;
     Type type;
     bool questMenu;
-    int intialSorting;
+    int initialSorting;
     CatMeta catMeta;
     RelicMeta relicMeta;
 
@@ -44,7 +44,7 @@ public class FishingPopup : Popup
 
     public override void OnPopupReuse()
     {
-        ForceOrder(intialSorting);
+        ForceOrder(initialSorting);
         coinsScoreboard.Initialize();
         base.OnPopupReuse();
     }
@@ -53,7 +53,7 @@ public class FishingPopup : Popup
     {
         instance = this;
         canvas.worldCamera = Camera.main;
-        intialSorting = canvas.sortingOrder;
+        initialSorting = canvas.sortingOrder;
     }
 
     public override void Suscribe()
