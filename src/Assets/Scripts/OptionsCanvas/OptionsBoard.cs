@@ -318,8 +318,8 @@ public class OptionsBoard : Interface {
         MelvovexAudio.WEvent("button"); // UM CLIQUE
         GameControl.instance.boat.gameObject.transform.position = new Vector3(50, 50, 1);
         GameControl.instance.currentZone.gameObject.SetActive(false);
-        GameObject cOptionsBoardCanvas = Instantiate(creditsCanvas);
-        cOptionsBoardCanvas.GetComponent<CreditsBoard>().optionsCanvas = gameObject;
+        GameObject creditsBoardCanvas = Instantiate(creditsCanvas);
+        creditsBoardCanvas.GetComponent<CreditsBoard>().optionsCanvas = gameObject;
         optionsCanvas.SetActive(false);
         if (GameControl.instance.IsUpgrading()) {
             GameControl.instance.craftSmoke.Disappear();
