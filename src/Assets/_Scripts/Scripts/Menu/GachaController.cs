@@ -572,8 +572,7 @@ this.unusedGachaPage.transform.position =
                 {
                     mustBeNew = true;
                 }
-                bool f = OpenBell(false, mustBeNew);
-                found |= f;
+                found |= OpenBell(false, mustBeNew);
             }
             if (r_priceShells[(int)currentCollection].content)
             {
