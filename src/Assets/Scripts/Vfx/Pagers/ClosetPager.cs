@@ -541,7 +541,7 @@ public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragH
     {
         if (eventData.pointerId < 1 && !dragged && !isShowingPopup && !IsPointerOverCloseButton() && UIController.uiState == UIState.MenuFullScreen)
         {
-            int c = -1;
+            int pressedIndex = -1;
             float dist = 0.9f;
             for (int i = 0; i < usedPageFillerCloset.itemTransformList.Count; i++)
             {
@@ -549,16 +549,16 @@ public class ClosetPager : Interface, IBeginDragHandler, IEndDragHandler, IDragH
                 float d = Vector2.Distance((Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition), target);
                 if (d < 2f && d < dist)
                 {
-                    c = i;
+                    pressedIndex = i;
                     dist = d;
                 }
             }
 
-            if (c != -1 && c < usedPageFillerCloset.metaList.allMetas.Length)
+            if (pressedIndex != -1 && pressedIndex < usedPageFillerCloset.metaList.allMetas.Length)
             {
                 MelvovexAudio.WEvent("button", 0f, 1f, 1f);
                 isShowingPopup = true;
-                Meta meta = usedPageFillerCloset.metaList.allMetas[c];
+                Meta meta = usedPageFillerCloset.metaList.allMetas[pressedIndex];
                 if (meta.state.content != Content.Locked)
                 {
                     if (meta is CatMeta)
