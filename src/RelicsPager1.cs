@@ -242,10 +242,10 @@ public class RelicsPager1 : Interface, IBeginDragHandler, IEndDragHandler, IDrag
 
 	public void LerpToPage(int pageIndex, bool right)
 	{
-        int memPageIndex = pageIndex;
+        int requestedPageIndex = pageIndex;
 		pageIndex = Mathf.Clamp(pageIndex, 0, metaPages.Count - 1);
 
-        if(memPageIndex == pageIndex)
+        if(requestedPageIndex == pageIndex)
         {
             MelvovexAudio.WEvent("swipe", 0, 1, 1);
         }
@@ -290,18 +290,18 @@ public class RelicsPager1 : Interface, IBeginDragHandler, IEndDragHandler, IDrag
     
     void SetDynamicUI(int state,bool main)
     {
-        PageFillerRelic pfr = main ? usedPageFillerRelic : unusedPageFillerRelic;
-        if (pfr.currentDynamicUI != null)
+        PageFillerRelic pageFiller = main ? usedPageFillerRelic : unusedPageFillerRelic;
+        if (pageFiller.currentDynamicUI != null)
         {
-            pfr.currentDynamicUI.gameObject.transform.position = Vector3.one * 20;
-            pfr.currentDynamicUI.gameObject.transform.SetParent(dynamicUIContainer);
+            pageFiller.currentDynamicUI.gameObject.transform.position = Vector3.one * 20;
+            pageFiller.currentDynamicUI.gameObject.transform.SetParent(dynamicUIContainer);
         }
 
-        dynamicUIPrefabs[state].transform.SetParent(pfr.dynamicUITransform);
+        dynamicUIPrefabs[state].transform.SetParent(pageFiller.dynamicUITransform);
 
         dynamicUIPrefabs[state].transform.localPosition = new Vector3(0, 0, 0);
 
-        pfr.currentDynamicUI = dynamicUIPrefabs[state].transform;
+        pageFiller.currentDynamicUI = dynamicUIPrefabs[state].transform;
     }
 
     #endregion
