@@ -170,7 +170,7 @@ public class CatPopup : Popup {
                     checkingCloud = true;
                     Veil.instance.ActiveVeilWithTimer(10f);
                     GameControl.instance.CheckUnlocks();
-                    if (GeneralStats.idSkins[171].state.content == 0) {
+                    if (GeneralStats.idSkins[171].state.content == Content.Locked) {
                         //Si no lo tenemos, debemos reconectar
                         if (!GCenter.ready || !GCenter.logged) {
                             GCenter.Initialize();

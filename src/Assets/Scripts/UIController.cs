@@ -951,7 +951,7 @@ public class UIController : Interface
             );
             instance.queue.Add(() =>
             {
-                if (GeneralStats.lastRateShowed.content + 86400 < GeneralStats.NowSeconds() && !GeneralStats.dontShowAgainRate.content && GeneralStats.newCatsAndSkins.content >= 5 && GeneralStats.idSkins[(int)Ids.RATE].state.content == 0)
+                if (GeneralStats.lastRateShowed.content + 86400 < GeneralStats.NowSeconds() && !GeneralStats.dontShowAgainRate.content && GeneralStats.newCatsAndSkins.content >= 5 && GeneralStats.idSkins[(int)Ids.RATE].state.content == Content.Locked)
                 {
                     MelvovexAudio.WEvent("popup");
                     PopupPool.Instance.ReusePopup<RatePopup>().Prepare();
@@ -980,7 +980,7 @@ public class UIController : Interface
                     {
                         instance.queue.Add(() =>
                         {
-                            if (GeneralStats.lastRateShowed.content + 86400 < GeneralStats.NowSeconds() && !GeneralStats.dontShowAgainRate.content && GeneralStats.newCatsAndSkins.content >= 5 && GeneralStats.idSkins[(int)Ids.RATE].state.content == 0)
+                            if (GeneralStats.lastRateShowed.content + 86400 < GeneralStats.NowSeconds() && !GeneralStats.dontShowAgainRate.content && GeneralStats.newCatsAndSkins.content >= 5 && GeneralStats.idSkins[(int)Ids.RATE].state.content == Content.Locked)
                             {
                                 MelvovexAudio.WEvent("popup");
                                 PopupPool.Instance.ReusePopup<RatePopup>().Prepare();

@@ -36,7 +36,7 @@ public static class GCenter {
                 break;
             case 2:
                 foreach (SkinMeta skin in GeneralStats.idSkins.Values) {
-                    if (skin.state.content != 0) count++;
+                    if (skin.state.content != Content.Locked) count++;
                 }
                 goals = new int[] { 1, 25, 100 };
                 break;

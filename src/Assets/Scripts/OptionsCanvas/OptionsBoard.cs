@@ -210,7 +210,7 @@ public class OptionsBoard : Interface {
     public void RateApp() {
         // SFX DE UM CLIQUE, OU UM CLIQUE CONFIRMAÇÃO, DEPENDENDO DO POP-UP?
         MelvovexAudio.WEvent("button"); // UM CLIQUE
-        if (GeneralStats.idSkins[(int)Ids.RATE].state.content == 0) { // Locked
+        if (GeneralStats.idSkins[(int)Ids.RATE].state.content == Content.Locked) { // Locked
             MelvovexAudio.WEvent("popup");
             popup = PopupPool.Instance.ReusePopup<RatePopup>();
             (popup as RatePopup).ForceSortingOrder(canvas.sortingOrder + 150);
@@ -222,7 +222,7 @@ public class OptionsBoard : Interface {
     public void LikeTwitter() {
         // SFX DE UM CLIQUE, OU UM CLIQUE CONFIRMAÇÃO, DEPENDENDO DO POP-UP?
         MelvovexAudio.WEvent("button"); // UM CLIQUE
-        if (GeneralStats.idSkins[(int)Ids.TWITTER].state.content == 0) { // Cat's hat locked
+        if (GeneralStats.idSkins[(int)Ids.TWITTER].state.content == Content.Locked) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
             (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
@@ -234,7 +234,7 @@ public class OptionsBoard : Interface {
     public void LikeFacebook() {
         // SFX DE UM CLIQUE, OU UM CLIQUE CONFIRMAÇÃO, DEPENDENDO DO POP-UP?
         MelvovexAudio.WEvent("button"); // UM CLIQUE
-        if (GeneralStats.idSkins[(int)Ids.FACEBOOK].state.content == 0) { // Cat's hat locked
+        if (GeneralStats.idSkins[(int)Ids.FACEBOOK].state.content == Content.Locked) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
             (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
@@ -246,7 +246,7 @@ public class OptionsBoard : Interface {
     public void LikeInstagram() {
         // SFX DE UM CLIQUE, OU UM CLIQUE CONFIRMAÇÃO, DEPENDENDO DO POP-UP?
         MelvovexAudio.WEvent("button"); // UM CLIQUE
-        if (GeneralStats.idSkins[(int)Ids.INSTAGRAM].state.content == 0) { // Cat's hat locked
+        if (GeneralStats.idSkins[(int)Ids.INSTAGRAM].state.content == Content.Locked) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
             (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
@@ -265,7 +265,7 @@ public class OptionsBoard : Interface {
     public void OptionsLikeTwitter() {
         // SFX DE UM CLIQUE, OU UM CLIQUE CONFIRMAÇÃO, DEPENDENDO DO POP-UP?
         MelvovexAudio.WEvent("button"); // UM CLIQUE
-        if (GeneralStats.idSkins[(int)Ids.TWITTER].state.content == 0) { // Cat's hat locked
+        if (GeneralStats.idSkins[(int)Ids.TWITTER].state.content == Content.Locked) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
             (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
@@ -278,7 +278,7 @@ public class OptionsBoard : Interface {
     public void OptionsLikeFacebook() {
         // SFX DE UM CLIQUE, OU UM CLIQUE CONFIRMAÇÃO, DEPENDENDO DO POP-UP?
         MelvovexAudio.WEvent("button"); // UM CLIQUE
-        if (GeneralStats.idSkins[(int)Ids.FACEBOOK].state.content == 0) { // Cat's hat locked
+        if (GeneralStats.idSkins[(int)Ids.FACEBOOK].state.content == Content.Locked) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
             (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);
@@ -291,7 +291,7 @@ public class OptionsBoard : Interface {
     public void OptionsLikeInstagram() {
         // SFX DE UM CLIQUE, OU UM CLIQUE CONFIRMAÇÃO, DEPENDENDO DO POP-UP?
         MelvovexAudio.WEvent("button"); // UM CLIQUE
-        if (GeneralStats.idSkins[(int)Ids.INSTAGRAM].state.content == 0) { // Cat's hat locked
+        if (GeneralStats.idSkins[(int)Ids.INSTAGRAM].state.content == Content.Locked) { // Cat's hat locked
             MelvovexAudio.WEvent("popup"); // DING!
             popup = PopupPool.Instance.ReusePopup<CatPopup>();
             (popup as CatPopup).ForceSortingOrder(canvas.sortingOrder + 150);

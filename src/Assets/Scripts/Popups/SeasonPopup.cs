@@ -47,7 +47,7 @@ public class SeasonPopup : Popup {
             cats[i].SetupLayer(canvas.sortingLayerName);
             cats[i].transform.localScale = Vector3.one;
             cats[i].transform.localPosition = Vector3.zero;
-            cats[i].GreyScale(meta.state.content == 0);
+            cats[i].GreyScale(meta.state.content == Content.Locked);
         }
     }
 

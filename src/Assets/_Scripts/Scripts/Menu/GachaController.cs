@@ -943,7 +943,7 @@ this.unusedGachaPage.transform.position =
             MelvovexAudio.WEvent("open_gacha_new", 0, 1, 1);
             UIController.instance.queue.Add(() =>
             {
-                if (GeneralStats.lastRateShowed.content + 86400 < GeneralStats.NowSeconds() && !GeneralStats.dontShowAgainRate.content && GeneralStats.newCatsAndSkins.content >= 5 && GeneralStats.idSkins[172].state.content == 0)
+                if (GeneralStats.lastRateShowed.content + 86400 < GeneralStats.NowSeconds() && !GeneralStats.dontShowAgainRate.content && GeneralStats.newCatsAndSkins.content >= 5 && GeneralStats.idSkins[(int)Ids.RATE].state.content == Content.Locked)
                 {
                     MelvovexAudio.WEvent("popup", 0, 1, 1);
                     PopupPool.Instance.ReusePopup<RatePopup>().Prepare();
