@@ -365,8 +365,7 @@ public class BoatSlot : MonoBehaviour
                 long ls = ((meta.timerStartPref.content + meta.timerLeftPref.content) - GeneralStats.NowSeconds());
                 if(bubble.currentText != ls)
                 {
-                    string txt = GeneralStats.TimeLeftToString(ls);
-                    bubble.text.text = txt;
+                    bubble.text.text = GeneralStats.TimeLeftToString(ls);
                     bubble.currentText = ls;
                 }
             }

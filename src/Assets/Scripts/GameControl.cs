@@ -371,9 +371,7 @@ public class GameControl : MonoBehaviour
             ChangeBoat(bMeta, bMeta.equipedState.content);
 
             if (UIController.instance != null && UIController.uiState != UIState.PreGame) {
-                bool upgrading = IsUpgrading();
-
-                UIController.instance.UpgradeActive(upgrading, false);
+                UIController.instance.UpgradeActive(IsUpgrading(), false);
             }
 
             fishing.ShowMain();
@@ -583,8 +581,8 @@ public class GameControl : MonoBehaviour
 
         idleTime += Time.deltaTime * speed;
 
-        if(idleTime > (float)Mathf.PI * 2f) {
-            idleTime %= ((float)Mathf.PI * 2f);
+        if(idleTime > Mathf.PI * 2f) {
+            idleTime %= (Mathf.PI * 2f);
         }
 
         float lerper = (Mathf.Sin(idleTime * 5f)+1)/2f;

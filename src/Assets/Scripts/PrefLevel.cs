@@ -32,8 +32,7 @@ public class PrefLevel : Pref
 	
 	public override string ToSaveString()
 	{
-		string s = key;
-		return s;
+		return key;
 	}
 
 	public override bool GetDirty()

@@ -55,8 +55,7 @@ using UnityEngine;
 
         public static int GetLang()
 		{
-            int value = (Application.systemLanguage == SystemLanguage.Spanish ? 1 : 0);
-            return value;
+            return (Application.systemLanguage == SystemLanguage.Spanish ? 1 : 0);
 		}
 
 		public static string FileName(int _lang)
@@ -81,14 +80,13 @@ using UnityEngine;
             indexes = new Dictionary<string, int>();
             for (int i = 0; i < texts.Length; i++)
 			{
-                int a = i;
                 string onText = texts[i];
 
-                texts[a] = onText.Replace("\\n", "\n").TrimEnd();
+                texts[i] = onText.Replace("\\n", "\n").TrimEnd();
 
                 if (onText.StartsWith("##"))
                 {
-                    indexes.Add(texts[a].Substring(3).TrimEnd(), a + 2);
+                    indexes.Add(texts[i].Substring(3).TrimEnd(), i + 2);
                 }
             }
 		}
@@ -140,10 +138,10 @@ using UnityEngine;
             excluded.AddRange(new char[] { '\n', ' ' });
             string str = GetText(_index, _id, false);
             string text = string.Empty;
-            float size = (float)_size;
+            float size = _size;
             if (_special)
             {
-                size = (float)_size * ((float)Screen.height/747);
+                size = _size * ((float)Screen.height/747);
             }
             string text1 = string.Concat("<size=", Mathf.RoundToInt(size).ToString(), ">");
             for (int i = 0; i < str.Length; i++)

@@ -190,11 +190,6 @@ public static class NotificationsManager
 
     public static void BuildCustomNotification(int _id, string _title, string _body, TimeSpan _delay)
     {
-        int id = _id;
-        string title = _title;
-        string body = _body;
-        TimeSpan delay = _delay;
-        
         bool autoCancel = true;
         NotificationBuilder nB = new NotificationBuilder(_id,_title, _body);
         nB.setVibrate(new long[] { }).setAlertOnlyOnce(true).setDelay(_delay).setSmallIcon("ic_stat").setLargeIcon("ic_launcher").setAutoCancel(autoCancel).setGroup("com.fendalor.sailorcats.DEFAULT").setColor("#B30000");

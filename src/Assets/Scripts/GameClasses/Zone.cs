@@ -90,7 +90,7 @@ public class Zone : MonoBehaviour {
             sea[0].position = new Vector3(0f, sea[0].position.y, 0f);
             sea[1].position = new Vector3(-waterSize, sea[0].position.y, 0f);
         }
-        revealStone.transform.position = new Vector3((float)(-5.3f), revealStone.transform.position.y, 0f);
+        revealStone.transform.position = new Vector3(-5.3f, revealStone.transform.position.y, 0f);
         if(currentCat != null) {
             SailorPool.ReturnCat(currentCat);
             currentCat = null;
@@ -107,8 +107,8 @@ public class Zone : MonoBehaviour {
     private float IdleExcited(Transform _t, float _idleTime) {
         float localScaleZ = _t.localScale.z;
         _idleTime = _idleTime + Time.deltaTime * 3;
-        if(_idleTime > (float)(2 * Mathf.PI)) {
-            _idleTime = _idleTime % (float)(2 * Mathf.PI);
+        if(_idleTime > 2 * Mathf.PI) {
+            _idleTime = _idleTime % (2 * Mathf.PI);
         }
         float sin = (Mathf.Sin(_idleTime * 5) + 1) / 2;
         Vector3 newSc = new Vector3(localScaleZ * Mathf.Lerp(.925f, 1.075f, sin), localScaleZ * Mathf.Lerp(1.075f, .925f, sin), localScaleZ);
@@ -138,7 +138,7 @@ public class Zone : MonoBehaviour {
             }
 
             float stoneProg = stoneMove.Evaluate((maxAnimTime - animTime - 2.5f) / 3);
-            revealStone.transform.position = new Vector3(Mathf.LerpUnclamped((float)(-5.3f), (float)(0.0f), stoneProg), revealStone.transform.position.y, 0f);
+            revealStone.transform.position = new Vector3(Mathf.LerpUnclamped(-5.3f, 0.0f, stoneProg), revealStone.transform.position.y, 0f);
             float waterMove = (4 * Time.deltaTime) * (1 - stoneProg);
 
 

@@ -340,7 +340,6 @@ public class BottleSlots : Interface {
 					{
 						MelvovexAudio.WEvent("button");
 						long auxTemp=temp[slot].content;
-						long auxTime=timeStart[slot].content;
 						int auxSource=source[slot].content;
 						int auxLvl=lvl[slot].content;
 						if(temp[slot].content>-1)
@@ -498,14 +497,12 @@ public class BottleSlots : Interface {
 	}
 	public static int PriceForTime(long totalTime,long elapsedTime, int lvl)
 	{
-		int price=GetShellsPrice(totalTime,elapsedTime,lvl);
-		return price;
+		return GetShellsPrice(totalTime,elapsedTime,lvl);
 	}
 	public static void PayPriceForTime(long totalTime,long elapsedTime, int lvl)
 	{
 		MelvovexAudio.WEvent("buy");
-		int auxPrice=GetShellsPrice(totalTime,elapsedTime,lvl);
-		GeneralStats.AddHard(-auxPrice);
+		GeneralStats.AddHard(-GetShellsPrice(totalTime,elapsedTime,lvl));
 	}
 	
 	int PriceForSlot()
@@ -764,7 +761,6 @@ public class BottleSlots : Interface {
 				PayPriceForTime(temp[i].content,now-timeStart[i].content,lvl[i].content);
 				DailySystem.QuestEvent(QuestType.SpeedUpBottle,1);
 				long auxTemp=temp[i].content;
-				long auxTime=timeStart[i].content;
 				int auxSource=source[i].content;
 				int auxLvl=lvl[i].content;
 				if(temp[i].content>-1)
@@ -776,7 +772,6 @@ public class BottleSlots : Interface {
 			{
 				MelvovexAudio.WEvent("button");
 				long auxTemp=temp[i].content;
-				long auxTime=timeStart[i].content;
 				int auxSource=source[i].content;
 				int auxLvl=lvl[i].content;
 				if(temp[i].content>-1)

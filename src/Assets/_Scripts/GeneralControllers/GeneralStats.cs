@@ -492,9 +492,7 @@ public static class GeneralStats
             1970, 1, 1, 0,0,0,0);
         TimeSpan span = DateTime.Now.ToUniversalTime() - dt1970;
 
-        long timePassed = (long)span.TotalSeconds;
-
-        return timePassed;
+        return (long)span.TotalSeconds;
     }
 
     public static long NowDays()
@@ -503,9 +501,7 @@ public static class GeneralStats
             1970, 1, 1, 0, 0, 0, 0);
         TimeSpan span = DateTime.Now.ToUniversalTime() - dt1970;
 
-        long timePassed = (long)span.TotalDays;
-
-        return timePassed;
+        return (long)span.TotalDays;
     }
 
     public static string TimeLeftToString(long timeLeft)
