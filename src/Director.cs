@@ -92,7 +92,7 @@ public class Director : MonoBehaviour {
             GameControl.instance.CheckUnlocks();
 
             if (!GeneralStats.wasHopInstalled.content && !GeneralStats.dontShowAgainHop.content && GeneralStats.GetCurrentLevel().index + 1 >= 6) {
-                if (GeneralStats.tutorialPhase.content >= 25 || GeneralStats.tutorialPhase.content < 0) {
+                if (GeneralStats.tutorialPhase.content >= (int)TutorialPhase.Final || GeneralStats.tutorialPhase.content < 0) {
                     UIController.instance.queue.Add(delegate {
                         PopupPool.Instance.ReusePopup<SocialCatPopup>().PrepareForHappyHop();
                     });

@@ -219,7 +219,7 @@ public class Tutorial : MonoBehaviour {
 			}
 			
 			if(GeneralStats.tutorialPhase.content == 12) {
-				if(popup.activeInHierarchy == false && UIController.uiState == 0 && phase12condition) {
+				if(popup.activeInHierarchy == false && UIController.uiState == UIState.Main && phase12condition) {
 					hand.SetActive(true);
 					hand.transform.localPosition = new Vector3(0, -Mathf.PingPong(Time.time * 150, 75), 0);
 					phase6Veil.SetActive(true);
@@ -238,7 +238,7 @@ public class Tutorial : MonoBehaviour {
 			}
 			
 			if(GeneralStats.tutorialPhase.content == 16) {
-				if(UIController.uiState == 0 && UIController.instance.queue.Count == 0) {
+				if(UIController.uiState == UIState.Main && UIController.instance.queue.Count == 0) {
 					phase16Hand.SetActive(true);
 					phase16Veil.SetActive(true);
 					veilActive = true;
@@ -255,7 +255,7 @@ public class Tutorial : MonoBehaviour {
 			}
 			
 			if(GeneralStats.tutorialPhase.content == 20) {
-				if(RelicPopup.instance.gameObject.activeSelf == false && UIController.uiState == 0) {
+				if(RelicPopup.instance.gameObject.activeSelf == false && UIController.uiState == UIState.Main) {
 					phase21hand.SetActive(true);
 					phase21hand.transform.localPosition = new Vector3(0, -Mathf.PingPong(Time.time * 150, 75), 0);
 				} else {
@@ -268,7 +268,7 @@ public class Tutorial : MonoBehaviour {
 			}
 			
 			if(GeneralStats.tutorialPhase.content == 24) {
-				if(!showedKeepFishing && (int)UIController.uiState == 0 && UIController.instance.queue.Count <= 0) {
+				if(!showedKeepFishing && UIController.uiState == UIState.Main && UIController.instance.queue.Count <= 0) {
 					QuestNotification.instance.DoTutorialAnim();
 					QuestNotification.instance.TutorialText(Localization.GetText("tutorial", 6));
 					showedKeepFishing = true;

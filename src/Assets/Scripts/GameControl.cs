@@ -84,7 +84,7 @@ public class GameControl : MonoBehaviour
                 ClosetPager.facebookFlag = true;
             } else if (OptionsBoard.instance != null && OptionsBoard.instance.gameObject.activeSelf) {
                 OptionsBoard.facebookFlag = true;
-            } else if (GeneralStats.tutorialPhase.content >= 25 || GeneralStats.tutorialPhase.content < 0) {
+            } else if (GeneralStats.tutorialPhase.content >= (int)TutorialPhase.Final || GeneralStats.tutorialPhase.content < 0) {
                 Action onEnd = delegate () {
 
                     MelvovexAudio.WEvent("popup");
@@ -105,7 +105,7 @@ public class GameControl : MonoBehaviour
                 ClosetPager.twitterFlag = true;
             } else if (OptionsBoard.instance != null && OptionsBoard.instance.gameObject.activeSelf) {
                 OptionsBoard.twitterFlag = true;
-            } else if (GeneralStats.tutorialPhase.content >= 25 || GeneralStats.tutorialPhase.content < 0) {
+            } else if (GeneralStats.tutorialPhase.content >= (int)TutorialPhase.Final || GeneralStats.tutorialPhase.content < 0) {
                 Action onEnd = delegate () {
 
                     MelvovexAudio.WEvent("popup");
@@ -126,7 +126,7 @@ public class GameControl : MonoBehaviour
                 ClosetPager.youtubeFlag = true;
             } else if (OptionsBoard.instance != null && OptionsBoard.instance.gameObject.activeSelf) {
                 OptionsBoard.youtubeFlag = true;
-            } else if (GeneralStats.tutorialPhase.content >= 25 || GeneralStats.tutorialPhase.content < 0) {
+            } else if (GeneralStats.tutorialPhase.content >= (int)TutorialPhase.Final || GeneralStats.tutorialPhase.content < 0) {
                 Action onEnd = delegate () {
 
                     MelvovexAudio.WEvent("popup");
@@ -147,7 +147,7 @@ public class GameControl : MonoBehaviour
                 ClosetPager.instagramFlag = true;
             } else if (OptionsBoard.instance != null && OptionsBoard.instance.gameObject.activeSelf) {
                 OptionsBoard.instagramFlag = true;
-            } else if (GeneralStats.tutorialPhase.content >= 25 || GeneralStats.tutorialPhase.content < 0) {
+            } else if (GeneralStats.tutorialPhase.content >= (int)TutorialPhase.Final || GeneralStats.tutorialPhase.content < 0) {
                 Action onEnd = delegate () {
 
                     MelvovexAudio.WEvent("popup");
@@ -179,7 +179,7 @@ public class GameControl : MonoBehaviour
 
                 GeneralStats.AddHard(5);
 
-                if (GeneralStats.tutorialPhase.content >= 25 || GeneralStats.tutorialPhase.content < 0) {
+                if (GeneralStats.tutorialPhase.content >= (int)TutorialPhase.Final || GeneralStats.tutorialPhase.content < 0) {
                     Action onEnd = delegate () {
 
                         MelvovexAudio.WEvent("popup");
@@ -190,7 +190,7 @@ public class GameControl : MonoBehaviour
                     UIController.instance.queue.Add(onEnd);
                 }
 
-            } else if (GeneralStats.tutorialPhase.content >= 25 || GeneralStats.tutorialPhase.content < 0) {
+            } else if (GeneralStats.tutorialPhase.content >= (int)TutorialPhase.Final || GeneralStats.tutorialPhase.content < 0) {
 
                 GeneralStats.AddHard(5);
                 Action onEnd = delegate () {
@@ -224,7 +224,7 @@ public class GameControl : MonoBehaviour
                 ClosetPager.rateFlag = true;
             } else if (OptionsBoard.instance != null && OptionsBoard.instance.gameObject.activeSelf) {
                 OptionsBoard.rateFlag = true;
-            } else if (GeneralStats.tutorialPhase.content >= 25 || GeneralStats.tutorialPhase.content < 0) {
+            } else if (GeneralStats.tutorialPhase.content >= (int)TutorialPhase.Final || GeneralStats.tutorialPhase.content < 0) {
                 Action onEnd = delegate () {
 
                     MelvovexAudio.WEvent("popup");
@@ -331,7 +331,7 @@ public class GameControl : MonoBehaviour
         if (GeneralStats.GetCurrentLevel().index + 1 >= 7) {
 
             if (!GeneralStats.seasonalPopupsShowed.prefs[DateTime.Now.Month - 1].content) {
-                if (GeneralStats.tutorialPhase.content >= 25 || GeneralStats.tutorialPhase.content < 0) {
+                if (GeneralStats.tutorialPhase.content >= (int)TutorialPhase.Final || GeneralStats.tutorialPhase.content < 0) {
 
                     GeneralStats.seasonalPopupsShowed.prefs[DateTime.Now.Month - 1].SetValue(true);
 

@@ -23,7 +23,7 @@ public class UpgradeController : Interface {
 		base.Suscribe();
 	}
 	public override void Back() {
-		if (GeneralStats.tutorialPhase.content != 17) { // Not mandatory tutorial
+		if (GeneralStats.tutorialPhase.content != (int)TutorialPhase.UpgradeBoat) { // Not mandatory tutorial
             if (popup.activeSelf) {
                 MelvovexAudio.WEvent("button"); // UM CLIQUE (ou confirmação, dependendo do Pop-up?)
                 popup.SetActive(false);
@@ -53,7 +53,7 @@ public class UpgradeController : Interface {
 		instance = this;
 		Update();
 
-		if (GeneralStats.tutorialPhase.content == 17) { // if in the tutorial, don't show close button
+		if (GeneralStats.tutorialPhase.content == (int)TutorialPhase.UpgradeBoat) { // if in the tutorial, don't show close button
 			closeButton.SetActive(false);
 		}
 	}

@@ -337,7 +337,7 @@ public class Fishing : Interface {
         boyaFX.HaltBitten();
         FishAnimsFX.instance.StartAnim(FishAnimsFX.FishAnimations.Rest);
         GameControl.instance.leadCat.StartExpression(Cat.CatExpressions.Dizzy, 1);
-        GeneralStats.fishingLevel.SetValue(Mathf.Clamp(GeneralStats.fishingLevel.content - 2, 0, 10));
+        GeneralStats.fishingLevel.SetValue(Mathf.Clamp(GeneralStats.fishingLevel.content - 2, 0, GeneralStats.fishingLevelMax));
     }
     public void StopGame() {
         if(reducePhase == ReducePhase.Wait && GeneralStats.tutorialPhase.content != 3 && Input.GetMouseButtonDown(0)) {
@@ -523,7 +523,7 @@ public class Fishing : Interface {
             if (hits >= 3) {
                 Tutorial.instance.Fished();
                 int ret = Caught();
-                GeneralStats.fishingLevel.SetValue(Mathf.Clamp(GeneralStats.fishingLevel.content + 1, 0, 10));
+                GeneralStats.fishingLevel.SetValue(Mathf.Clamp(GeneralStats.fishingLevel.content + 1, 0, GeneralStats.fishingLevelMax));
                 boyaFX.HaltBitten();
                 canvasGroup.alpha = 0;
                 MelvovexAudio.WEvent("fishing_end", 0f, 1f, 1f);
