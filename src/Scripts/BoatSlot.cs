@@ -435,10 +435,10 @@ public class BoatSlot : MonoBehaviour
                             GameControl.instance.AddXP(25);
                             break;
                         case 2:
-                            GameControl.instance.AddXP(baseWood);
+                            GameControl.instance.AddXP(50);
                             break;
                         case 3:
-                            GameControl.instance.AddXP(baseCoin);
+                            GameControl.instance.AddXP(100);
                             break;
                     }
 
