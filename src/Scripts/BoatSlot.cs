@@ -362,11 +362,11 @@ public class BoatSlot : MonoBehaviour
         {
             if(bubbleActive)
             {
-                long ls = ((meta.timerStartPref.content + meta.timerLeftPref.content) - GeneralStats.NowSeconds());
-                if(bubble.currentText != ls)
+                long secondsLeft = ((meta.timerStartPref.content + meta.timerLeftPref.content) - GeneralStats.NowSeconds());
+                if(bubble.currentText != secondsLeft)
                 {
-                    bubble.text.text = GeneralStats.TimeLeftToString(ls);
-                    bubble.currentText = ls;
+                    bubble.text.text = GeneralStats.TimeLeftToString(secondsLeft);
+                    bubble.currentText = secondsLeft;
                 }
             }
             bubble.notification.alpha = hasNotification ? 1 : 0;

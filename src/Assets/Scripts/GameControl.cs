@@ -22,7 +22,7 @@ public class GameControl : MonoBehaviour
     public SkinMeta[] seasonalSkins;
     public static float forceBubblesTimer = -1;
 
-    private long rTime;
+    private long focusLostTime;
 
     private GameObject bottleSlots;
     //Pools
@@ -64,13 +64,13 @@ public class GameControl : MonoBehaviour
         }
 
         if (focus && Director.initialized) {
-            if (GeneralStats.NowSeconds() - rTime > 150) {
+            if (GeneralStats.NowSeconds() - focusLostTime > 150) {
                 Octahedron.CheckUnlocks(CheckUnlocks);
             } else {
                 CheckUnlocks();
             }
         } else {
-            rTime = GeneralStats.NowSeconds();
+            focusLostTime = GeneralStats.NowSeconds();
         }
     }
 

@@ -54,13 +54,13 @@ public class PrefLevel : Pref
 		Dictionary<string,object> p = (Dictionary<string,object>)_value;
 		int expectedAPICalls = 2;
 
-		int c_cL = 0;
-		int c_cXP = 0;		
+		int cloudLevel = 0;
+		int cloudXP = 0;		
 		
 		if(p.ContainsKey(currentLevel.key))
 		{
 			object obj = p[currentLevel.key];
-			c_cL = obj is long ? (int)((long)obj) : (int)obj;
+			cloudLevel = obj is long ? (int)((long)obj) : (int)obj;
 			expectedAPICalls += 2;
 		}
 		else
@@ -71,7 +71,7 @@ public class PrefLevel : Pref
 		if(p.ContainsKey(currentXP.key))
 		{
 			object obj = p[currentXP.key];
-			c_cXP = obj is long ? (int)((long)obj) : (int)obj;
+			cloudXP = obj is long ? (int)((long)obj) : (int)obj;
 			expectedAPICalls += 2;
 		}
 		else
@@ -80,14 +80,14 @@ public class PrefLevel : Pref
 		}
 
 		bool newIsDirty = false;
-		if(!_override && (c_cL < currentLevel.content || (c_cL == currentLevel.content && c_cXP < currentXP.content)))
+		if(!_override && (cloudLevel < currentLevel.content || (cloudLevel == currentLevel.content && cloudXP < currentXP.content)))
 		{
 			newIsDirty = true;
 		}
-		if(_override || c_cL > currentLevel.content || (c_cL == currentLevel.content && c_cXP > currentXP.content) )
+		if(_override || cloudLevel > currentLevel.content || (cloudLevel == currentLevel.content && cloudXP > currentXP.content) )
 		{
-			currentLevel.SetValue(c_cL);			
-			currentXP.SetValue(c_cXP);
+			currentLevel.SetValue(cloudLevel);			
+			currentXP.SetValue(cloudXP);
 		}
 		
 		SetDirty(newIsDirty, false);

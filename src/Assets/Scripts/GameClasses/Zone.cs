@@ -145,10 +145,10 @@ public class Zone : MonoBehaviour {
             if(sea != null && sea.Length > 1) {
 
                 float waterSize = Mathf.Abs(sea[0].position.x - sea[1].position.x);
-                foreach(Transform list in sea) {
-                    list.position += Vector3.right * waterMove;
-                    if(list.position.x >= waterSize) {
-                        list.position -= Vector3.right * (waterSize * 2f);
+                foreach(Transform seaPart in sea) {
+                    seaPart.position += Vector3.right * waterMove;
+                    if(seaPart.position.x >= waterSize) {
+                        seaPart.position -= Vector3.right * (waterSize * 2f);
                     }
                 }
             }

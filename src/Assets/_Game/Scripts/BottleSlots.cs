@@ -819,10 +819,10 @@ public class BottleSlots : Interface {
 		
 		int whichReward=0;
 		int catId=0;
-		bool tuto =(GeneralStats.tutorialPhase.content==7);
-		bool tuto2 =(GeneralStats.tutorialPhase.content==12);
+		bool tutorialFirstSkin =(GeneralStats.tutorialPhase.content==7);
+		bool tutorialCat =(GeneralStats.tutorialPhase.content==12);
 		bool tutorialSkin = (GeneralStats.tutorialPhase.content==14);
-		if(tuto)
+		if(tutorialFirstSkin)
 		{
 			Tutorial.instance.BottleOppened();
 			whichReward=3;
@@ -846,7 +846,7 @@ public class BottleSlots : Interface {
 						}
 				});
 			}
-		}else if(tuto2)
+		}else if(tutorialCat)
 		{
 			Tutorial.instance.BottleOppened();
 			
