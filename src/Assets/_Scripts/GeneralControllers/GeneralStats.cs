@@ -456,8 +456,7 @@ public static class GeneralStats
 
     public static LevelMeta GetCurrentLevel()
     {
-        var max = levelMetas.Length;
-        return levelMetas[Mathf.Clamp(levelPref.currentLevel.content, 0, max - 1)];
+        return levelMetas[Mathf.Clamp(levelPref.currentLevel.content, 0, levelMetas.Length - 1)];
     }
 
     public static int GetTotalXP()
